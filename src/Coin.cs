@@ -38,7 +38,7 @@ public class Coin : PoolableObject
 
     void Start()
     {
-        Initialize();
+        Init();
     }
 
     public override void OnEnable()
@@ -178,7 +178,10 @@ public class Coin : PoolableObject
     {
         if (playExplosionFX)
         {
-            PoolManager.Instance.FindInActiveObjectOfType(ObjectPool.PoolType.Env_Coin_Explosion).transform.position = MyTransform.position;
+            GameObject fxObj = PoolManager.Instance.FindInActiveObjectOfType(ObjectPool.PoolType.Env_Coin_Explosion);
+            fxObj.transform.position = MyTransform.position;
+            // The effect goes back to its pool once its particles are gone.
+            fxObj.GetComponent<CFX_AutoDestructShuriken>().Deploy();
             WWisePlayer.Instance.PostSoundEvent(gameObject, "Coins", false);
         }
 

@@ -211,11 +211,11 @@ public class CoinController : MonoBehaviour
     }
 
     /// <summary>
-    /// Appends to the shared list without clearing it, so any controllers already in it are written
-    /// too.
+    /// Rebuilds the shared list from the root's children, so each group is written once.
     /// </summary>
     public static XmlElement GetXml(XmlDocument doc, Transform coinGroupRoot)
     {
+        CoinControllerList.Clear();
         foreach (Transform t in coinGroupRoot)
         {
             CoinController cc = t.GetComponent<CoinController>();

@@ -100,9 +100,8 @@ public class HandGesture : MonoBehaviour
 			}
 			SRList[idx].enabled = false;
 			++idx;
-			// The last sprite is never shown: with four frames the cycle is 0, 1, 2 and then back
-			// to 0.
-			if(idx == SRList.Count-1) {
+			// Every sprite is shown: with four frames the cycle is 0, 1, 2, 3 and then back to 0.
+			if(idx == SRList.Count) {
 				idx = 0;
 			}	
 		}

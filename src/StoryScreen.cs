@@ -192,8 +192,9 @@ public class StoryScreen : MonoBehaviour {
 	
 	public bool TryUnlockStory(int numCoins)
 	{
-		// Passes only when the balance exceeds numCoins; no coins are deducted here.
-		if(GameDataManager.Instance.TotalCoins > numCoins){
+		// Passes when the balance covers numCoins, and spends them.
+		if(GameDataManager.Instance.TotalCoins >= numCoins){
+			GameDataManager.Instance.TotalCoins -= numCoins;
 			return true;			
 		}
 		ShowError("Not enough coins");

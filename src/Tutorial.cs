@@ -273,7 +273,7 @@ public class Tutorial : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Invalid is returned for any unknown string, including PuzzleIntro, which has no case here.
+	/// Invalid is returned for any unknown string.
 	/// </summary>
 	public static Tutorial.ID GetIDFromString(string idStr) 
 	{
@@ -317,6 +317,9 @@ public class Tutorial : MonoBehaviour
 			break;
 		case "FirstPuzzle":
 			id = ID.FirstPuzzle;
+			break;
+		case "PuzzleIntro":
+			id = ID.PuzzleIntro;
 			break;
 		}
 		return id;

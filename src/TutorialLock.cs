@@ -8,4 +8,9 @@ public class TutorialLock : MonoBehaviour {
 
 	public Tutorial.ID LockId;
 	public int Step = -1;
+
+	void Start () {
+		// Registers with the tutorial, which removes this lock when its lesson and step play.
+		Tutorial.Instance.AddLockIdObjectPair(gameObject, LockId, Step);
+	}
 }

@@ -1,0 +1,20 @@
+using UnityEngine;
+
+/// <summary>
+/// Stops the hero that touches it for TimeLimit seconds and plays its group tutorial.
+/// </summary>
+public class HeroStopPoint : MonoBehaviour
+{
+    public float TimeLimit;
+    public Tutorial.ID TutorialID = Tutorial.ID.Invalid;
+
+    void OnTriggerEnter2D(Collider2D collider)
+    {
+        if (collider.tag == "Player")
+        {
+            GameManager.Instance.PauseHeroForTutorial();
+            Tutorial.Instance.TryToPlay(TutorialID, true);
+            GameManager.Instance.ResumeHeroAfterTutorial(TimeLimit);
+        }
+    }
+}

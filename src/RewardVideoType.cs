@@ -1,0 +1,5 @@
+public enum RewardVideoType
+{
+    RVT_Revive,
+    RVT_UnlockUtilities
+}
