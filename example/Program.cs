@@ -14,9 +14,11 @@ public static class Program
     static HashSet<string> Touching = new HashSet<string>();
     static float Clock;
 
-    public static void Main()
+    public static int Main()
     {
         Debug.Quiet = true;
+        Clock = 0f;
+        Touching.Clear();
         Scene = GameScene.NewGame();
         Tick(0.5f);
 
@@ -117,7 +119,7 @@ public static class Program
         Print("Story complete: " + (menuShown ? "the story menu shows again" : "not reached"));
         Print("Coins banked: " + GameDataManager.Instance.TotalCoins + " (" + GameDataManager.Instance.CollectedCoinCount + " left in the run)");
         Print("Script errors: " + EngineLoop.Exceptions.Count);
-        Environment.ExitCode = menuShown && EngineLoop.Exceptions.Count == 0 ? 0 : 1;
+        return menuShown && EngineLoop.Exceptions.Count == 0 ? 0 : 1;
     }
 
     static void Tick(float seconds)

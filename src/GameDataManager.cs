@@ -114,13 +114,13 @@ public class GameDataManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Seconds until the next unit comes back; 0 when the energy is full.
+    /// Seconds until the next unit comes back; 0 once there is energy for a run.
     /// </summary>
     public float EnergyRegainTimeLeft
     {
         get
         {
-            if (Energy >= MaxEnergy)
+            if (HaveEnoughEnergy)
                 return 0f;
             long startTicks = long.Parse(PlayerPrefs.GetString("energy_regain_start"));
             return EnergyRegainTime - (float)(DateTime.UtcNow.Ticks - startTicks) / TimeSpan.TicksPerSecond;
