@@ -143,7 +143,7 @@ public class GameScene
         {
             GameObject decor = Prefab(type.ToString());
             decor.AddComponent<SpriteRenderer>();
-            decor.AddComponent<Decorator>();
+            decor.AddComponent<Decorator>().DecoratorType = (Decorator.Type)Enum.Parse(typeof(Decorator.Type), type.ToString().Substring("Decor_".Length));
             pools.Add(new ObjectPool { Type = type, Prefab = decor });
         }
 

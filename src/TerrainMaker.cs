@@ -75,9 +75,10 @@ public class TerrainMaker : MonoBehaviour
                 section.SetLocalBaseY(ReadFloat(controlPointsNode, "local_base_y") + offset.y);
 
             section.IsInverted = sectionNode.Attributes["is_inverted"] != null;
-            // The setter marks stone tiles, so it is written only when the flag changes.
+            // The setter also marks the section as holding stone tiles, which the night marker needs
+            // too, so it is written only for a change or a night marker.
             bool isAllStone = sectionNode.Attributes["is_all_stone_seg"] != null;
-            if (section.IsAllStoneSegment != isAllStone)
+            if (section.IsAllStoneSegment != isAllStone || sectionNode.Attributes["night_r_pos"] != null)
                 section.IsAllStoneSegment = isAllStone;
 
             if (sectionNode.Attributes["stone_l_pos"] != null || sectionNode.Attributes["stone_r_pos"] != null)
