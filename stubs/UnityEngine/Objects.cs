@@ -83,10 +83,6 @@ namespace UnityEngine
 
         internal virtual void DestroyNow() => m_Destroyed = true;
 
-        public static void DontDestroyOnLoad(Object target)
-        {
-        }
-
         /// <summary>The first match on an object active in the hierarchy, in creation order.</summary>
         public static Object FindObjectOfType(Type type)
         {
@@ -457,19 +453,11 @@ namespace UnityEngine
             set => rotation = Quaternion.Euler(value);
         }
 
-        public Vector3 localEulerAngles
-        {
-            get => localRotation.eulerAngles;
-            set => localRotation = Quaternion.Euler(value);
-        }
-
         public Transform parent
         {
             get => m_Parent;
             set => SetParent(value, true);
         }
-
-        public Transform root => m_Parent is null ? this : m_Parent.root;
 
         public void SetParent(Transform p) => SetParent(p, true);
 
@@ -515,9 +503,6 @@ namespace UnityEngine
             Vector3 local = Quaternion.Inverse(rotation) * (p - position), s = lossyScale;
             return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
         }
-
-        /// <summary>Moves along this transform's own axes.</summary>
-        public void Translate(Vector3 translation) => position += rotation * translation;
 
         /// <summary>A direct child by name, or a path of names ("a/b"); inactive children count.</summary>
         public Transform Find(string n)

@@ -39,9 +39,6 @@ namespace UnityEngine
         {
             this.name = name;
         }
-
-        public float friction { get; set; } = 0.4f;
-        public float bounciness { get; set; }
     }
 
     /// <summary>A body's state. AddForce and AddTorque change the velocities; nothing else moves it.</summary>
@@ -56,12 +53,6 @@ namespace UnityEngine
         [field: SerializeField] public float drag { get; set; }
         [field: SerializeField] public float angularDrag { get; set; } = 0.05f;
         [field: SerializeField] public float mass { get; set; } = 1f;
-
-        public bool isKinematic
-        {
-            get { return bodyType == RigidbodyType2D.Kinematic; }
-            set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
-        }
 
         /// <summary>The transform's position in the plane.</summary>
         public Vector2 position
@@ -87,10 +78,6 @@ namespace UnityEngine
     {
         [field: SerializeField] public bool isTrigger { get; set; }
         [field: SerializeField] public PhysicsMaterial2D sharedMaterial { get; set; }
-        [field: SerializeField] public Vector2 offset { get; set; }
-
-        /// <summary>The Rigidbody2D on this object or the nearest parent that has one.</summary>
-        public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
     }
 
     public sealed class BoxCollider2D : Collider2D
@@ -106,8 +93,6 @@ namespace UnityEngine
     public sealed class EdgeCollider2D : Collider2D
     {
         [field: SerializeField] public Vector2[] points { get; set; } = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };
-
-        public int pointCount => points == null ? 0 : points.Length;
     }
 
     public sealed class PolygonCollider2D : Collider2D
@@ -117,7 +102,6 @@ namespace UnityEngine
 
     public sealed class HingeJoint2D : Behaviour
     {
-        [field: SerializeField] public Rigidbody2D connectedBody { get; set; }
     }
 
     /// <summary>What a collision message carries; the host makes it from the other collider.</summary>
@@ -131,6 +115,5 @@ namespace UnityEngine
         public Collider2D collider { get; }
         public GameObject gameObject => collider == null ? null : collider.gameObject;
         public Transform transform => collider == null ? null : collider.transform;
-        public Rigidbody2D rigidbody => collider == null ? null : collider.attachedRigidbody;
     }
 }

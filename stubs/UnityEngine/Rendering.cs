@@ -14,7 +14,6 @@ namespace UnityEngine
 
         [field: SerializeField] public bool enabled { get; set; } = true;
         [field: SerializeField] public string sortingLayerName { get; set; } = "Default";
-        [field: SerializeField] public int sortingOrder { get; set; }
 
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 
@@ -111,10 +110,6 @@ namespace UnityEngine
         public int[] triangles { get; set; } = new int[0];
         public Bounds bounds { get; set; }
 
-        public void RecalculateNormals()
-        {
-        }
-
         /// <summary>Setting the vertices recalculates the bounds, as in Unity.</summary>
         public Vector3[] vertices
         {
@@ -203,8 +198,8 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Particles as time: after Play the system lives for duration seconds of scaled time. A
-    /// playOnAwake system plays each time its object becomes active.
+    /// Particles as time: a playOnAwake system plays each time its object becomes active, and lives
+    /// for duration seconds of scaled time.
     /// </summary>
     public sealed class ParticleSystem : Component
     {
@@ -213,13 +208,11 @@ namespace UnityEngine
 
         [field: SerializeField] public bool playOnAwake { get; set; } = true;
 
-        /// <summary>Stand-in only: how long the particles last after Play, in seconds.</summary>
+        /// <summary>Stand-in only: how long the particles last once playing, in seconds.</summary>
         [field: SerializeField] public float duration { get; set; } = 1f;
 
         public bool isPlaying => m_Playing && Time.s_Time - m_PlayStart < duration;
 
-        public void Play(bool withChildren = true) => Array.ForEach(Systems(withChildren), ps => ps.SetPlaying(true));
-        public void Stop(bool withChildren = true) => Array.ForEach(Systems(withChildren), ps => ps.SetPlaying(false));
         public bool IsAlive(bool withChildren = true) => Array.Exists(Systems(withChildren), ps => ps.isPlaying);
         ParticleSystem[] Systems(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
         internal override void OnGameObjectActivated() => SetPlaying(playOnAwake);
@@ -248,7 +241,6 @@ namespace UnityEngine
             }
         }
 
-        [field: SerializeField] public bool orthographic { get; set; } = true;
         [field: SerializeField] public float orthographicSize { get; set; } = 5f;
         [field: SerializeField] public float aspect { get; set; } = 16f / 9f;
     }

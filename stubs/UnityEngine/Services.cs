@@ -17,8 +17,6 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float time => (float)s_Time;
-        public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static int frameCount { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
 
@@ -33,7 +31,6 @@ namespace UnityEngine
             unscaledDeltaTime = dt;
             deltaTime = dt * s_TimeScale;
             s_Time += deltaTime;
-            unscaledTime += dt;
             frameCount++;
         }
     }
@@ -72,13 +69,12 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Writes to the console. Stand-in only: Quiet silences Log and LogWarning.</summary>
+    /// <summary>Writes to the console. Stand-in only: Quiet silences Log.</summary>
     public static class Debug
     {
         public static bool Quiet;
 
         public static void Log(object message) => Write("[Log] ", message, !Quiet);
-        public static void LogWarning(object message) => Write("[Warning] ", message, !Quiet);
         public static void LogError(object message) => Write("[Error] ", message, true);
         public static void LogException(Exception exception) => Write("[Exception] ", exception, true);
 
@@ -95,12 +91,9 @@ namespace UnityEngine
         static readonly Dictionary<string, object> s_Values = new Dictionary<string, object>();
 
         public static void SetInt(string key, int value) => s_Values[key] = value;
-        public static void SetFloat(string key, float value) => s_Values[key] = value;
         public static void SetString(string key, string value) => s_Values[key] = value;
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => s_Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-        public static float GetFloat(string key, float defaultValue) => s_Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => s_Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
         public static bool HasKey(string key) => s_Values.ContainsKey(key);
@@ -122,15 +115,12 @@ namespace UnityEngine
     {
         readonly byte[] m_Bytes;
 
-        public TextAsset(string text) => m_Bytes = Encoding.UTF8.GetBytes(text ?? "");
-
         internal TextAsset(string name, byte[] bytes)
         {
             this.name = name;
             m_Bytes = bytes;
         }
 
-        public byte[] bytes => (byte[])m_Bytes.Clone();
         public string text => Encoding.UTF8.GetString(m_Bytes).TrimStart('\uFEFF');
 
         public override string ToString() => text;
