@@ -80,8 +80,21 @@ public class GameDataManager : MonoBehaviour
     /* Energy */
 
     /// <summary>
-    /// Units of energy; while below MaxEnergy one unit comes back every EnergyRegainTime seconds,
-    /// counted from "energy_regain_start" (UTC ticks).
+    /// When the wait for the next unit of energy began, in UTC ticks ("energy_regain_start").
+    /// </summary>
+    long RegainStartTicks
+    {
+        get { return long.Parse(PlayerPrefs.GetString("energy_regain_start", DateTime.UtcNow.Ticks.ToString())); }
+        set { PlayerPrefs.SetString("energy_regain_start", value.ToString()); }
+    }
+
+    float SecondsSinceRegainStart
+    {
+        get { return (float)(DateTime.UtcNow.Ticks - RegainStartTicks) / TimeSpan.TicksPerSecond; }
+    }
+
+    /// <summary>
+    /// Units of energy; while below MaxEnergy one unit comes back every EnergyRegainTime seconds.
     /// </summary>
     int Energy
     {
@@ -90,13 +103,12 @@ public class GameDataManager : MonoBehaviour
             int energy = PlayerPrefs.GetInt("energy", MaxEnergy);
             if (energy < MaxEnergy)
             {
-                long startTicks = long.Parse(PlayerPrefs.GetString("energy_regain_start", DateTime.UtcNow.Ticks.ToString()));
-                int regained = (int)((DateTime.UtcNow.Ticks - startTicks) / TimeSpan.TicksPerSecond / EnergyRegainTime);
+                int regained = (int)(SecondsSinceRegainStart / EnergyRegainTime);
                 if (regained > 0)
                 {
                     energy = Mathf.Min(MaxEnergy, energy + regained);
                     PlayerPrefs.SetInt("energy", energy);
-                    PlayerPrefs.SetString("energy_regain_start", (startTicks + (long)(regained * EnergyRegainTime * TimeSpan.TicksPerSecond)).ToString());
+                    RegainStartTicks += (long)(regained * EnergyRegainTime * TimeSpan.TicksPerSecond);
                 }
             }
             return energy;
@@ -122,8 +134,7 @@ public class GameDataManager : MonoBehaviour
         {
             if (HaveEnoughEnergy)
                 return 0f;
-            long startTicks = long.Parse(PlayerPrefs.GetString("energy_regain_start"));
-            return EnergyRegainTime - (float)(DateTime.UtcNow.Ticks - startTicks) / TimeSpan.TicksPerSecond;
+            return EnergyRegainTime - SecondsSinceRegainStart;
         }
     }
 
@@ -134,7 +145,7 @@ public class GameDataManager : MonoBehaviour
     {
         int energy = Energy;
         if (energy >= MaxEnergy)
-            PlayerPrefs.SetString("energy_regain_start", DateTime.UtcNow.Ticks.ToString());
+            RegainStartTicks = DateTime.UtcNow.Ticks;
         PlayerPrefs.SetInt("energy", energy - 1);
     }
 
