@@ -194,7 +194,7 @@ public class GameScene
         group2.AddComponent<TutorialGroup>();
         pools.Add(new ObjectPool { Type = ObjectPool.PoolType.Tutorial_Group, Prefab = group2 });
 
-        GameObject section = Prefab("TerrainSection");
+        GameObject section = Prefab("TerrainSection", "TerrainMainSection");
         Obj("L", section.transform);
         Obj("R", section.transform);
         TerrainSection ts = section.AddComponent<TerrainSection>();

@@ -17,7 +17,8 @@ public class CoinController : MonoBehaviour
     }
 
     /// <summary>
-    /// Shared across all groups; filled by both GetXml and LoadFromXml and emptied by ClearData.
+    /// Shared across all groups; filled by both GetXml and LoadFromXml and emptied by both GetXml
+    /// and ClearData.
     /// </summary>
     private static List<CoinController> CoinControllerList = new List<CoinController>();
     /// <summary>
@@ -266,16 +267,17 @@ public class CoinController : MonoBehaviour
     }
 
     /// <summary>
-    /// Walks backwards and logs instead of throwing on destroyed entries, then empties the list.
+    /// Walks backwards and logs instead of throwing on destroyed entries, then empties the list. A
+    /// group still in play keeps its coins and goes back to the pool by itself once they are gone.
     /// </summary>
     public static void ClearData()
     {
         for (int i = CoinControllerList.Count - 1; i >= 0; i--)
         {
-            if (CoinControllerList[i] != null)
-                PoolManager.Instance.ReturnObjectToPool(ObjectPool.PoolType.Env_Coin_Region, CoinControllerList[i].gameObject);
-            else
+            if (CoinControllerList[i] == null)
                 Debug.LogError("CoinControllerList[ i ] is null !");
+            else if (CoinControllerList[i].MyState != State.Active)
+                PoolManager.Instance.ReturnObjectToPool(ObjectPool.PoolType.Env_Coin_Region, CoinControllerList[i].gameObject);
         }
 
         CoinControllerList.Clear();

@@ -52,7 +52,8 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The camera's speed in units per second.
+    /// How far the camera moved in the last frame, in units, and 0 while time is stopped: the
+    /// background scrolls by it once a frame.
     /// </summary>
     public float CameraSpeed
     {
@@ -78,8 +79,7 @@ public class GameManager : MonoBehaviour
         _AvgTimeStep = Mathf.Lerp(_AvgTimeStep, Time.unscaledDeltaTime, 0.1f);
 
         float cameraX = MainCameraScript.Instance.transform.position.x;
-        if (Time.deltaTime > 0f)
-            _CameraSpeed = (cameraX - PrevCameraX) / Time.deltaTime;
+        _CameraSpeed = Time.deltaTime > 0f ? cameraX - PrevCameraX : 0f;
         PrevCameraX = cameraX;
 
         float heroX = HeroTransform.position.x;

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Stops the hero that touches it for TimeLimit seconds and plays its group tutorial.
+/// Stops the hero that touches it for TimeLimit seconds and plays its group tutorial, unless
+/// tutorials are off.
 /// </summary>
 public class HeroStopPoint : MonoBehaviour
 {
@@ -13,7 +14,8 @@ public class HeroStopPoint : MonoBehaviour
         if (collider.tag == "Player")
         {
             GameManager.Instance.PauseHeroForTutorial();
-            Tutorial.Instance.TryToPlay(TutorialID, true);
+            if (!GameManager.Instance.IsTutorialDisabled())
+                Tutorial.Instance.TryToPlay(TutorialID, true);
             GameManager.Instance.ResumeHeroAfterTutorial(TimeLimit);
         }
     }

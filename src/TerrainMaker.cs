@@ -59,6 +59,16 @@ public class TerrainMaker : MonoBehaviour
         {
             TerrainSection section = PoolManager.Instance.FindInActiveObjectOfType(ObjectPool.PoolType.Terrain_Section).GetComponent<TerrainSection>();
             section.transform.parent = terrainRootT;
+            // A section reused from the pool gives the markers of its last use back to their pools.
+            foreach (string marker in new[] { "Night_R", "Ghost_activator", "Hero_stop_point" })
+            {
+                Transform markerT = section.transform.Find(marker);
+                if (markerT != null)
+                {
+                    GenericObjectCleaner.Instance.RemoveObject(markerT.gameObject);
+                    PoolManager.Instance.ReturnObjectToPool(marker == "Hero_stop_point" ? ObjectPool.PoolType.HeroStopPoint : ObjectPool.PoolType.CameraTarget, markerT.gameObject);
+                }
+            }
             section.transform.Find("L").position = ReadPos(sectionNode, "l_pos") + offset;
             section.transform.Find("R").position = ReadPos(sectionNode, "r_pos") + offset;
             endX = Mathf.Max(endX, section.RightLimitX);

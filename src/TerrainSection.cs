@@ -232,9 +232,11 @@ public class TerrainSection : MonoBehaviour
 		_IsProcessed = false;
 		_IsInitialized = false;
 
-		// Pooled sections reset their per-use state each time they are enabled. This reads
-		// LeftLimitT, so a section enabled before Awake has run would throw.
+		// Pooled sections reset their per-use state each time they are enabled, the night marker
+		// of their last use included. This reads LeftLimitT, so a section enabled before Awake has
+		// run would throw.
 		ContainStoneTiles = _IsAllStoneSegment;
+		NightRT = null;
 		_RespawnMarkerX = LeftLimitT.position.x;
 	}
 
@@ -797,11 +799,11 @@ public class TerrainSection : MonoBehaviour
 
 			curIndex++;
 			// U advances 0.1 per grass point, so a quad spans 0.1 times the number of points it
-			// covers. The texture restarts at 0 after ten points, once curUV == 1. This relies on
-			// exact float equality after repeated sums of 0.1.
+			// covers. The texture restarts at 0 after ten points, once curUV reaches 1; ten sums of
+			// 0.1 are not exactly 1, so it is compared with a margin.
 			curUV += .1f;
 
-			isPrevUVNull = (curUV == 1);
+			isPrevUVNull = (curUV > .95f);
 
 			islStoneSec = GrassPosList[i].x > StoneTile_L_LimitPos.x && GrassPosList[i].x < StoneTile_R_LimitPos.x;
 		}//for

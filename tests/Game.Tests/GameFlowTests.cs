@@ -429,7 +429,8 @@ public class GameFlowTests
 		var rock = go.AddComponent<Rock>();
 		var det = Body("Untagged", 0f, 0f, go.transform).gameObject.AddComponent<TerrainTouchDetector>();
 		det.ParentScript = go.AddComponent<ChainAttachable>();
-		var terrain = Body("TerrainMainSection", 0f, -2f);
+		LevelXmlGenerator.Instance.LoadLevel(1);
+		var terrain = LevelXmlGenerator.Instance.TerrainRootT.GetChild(0); // the scene's own section
 		GameScene.Trigger(det, scene.Hero);
 		Assert.Equal(0, Posts("Terrain_Hit"));
 		GameScene.Collide(rock, terrain);
@@ -492,9 +493,12 @@ public class GameFlowTests
 		float still = mat.mainTextureOffset.x;
 		Func<float, List<float>> move = dx => Frames(1f, () => { cam.SetPosition(cam.transform.position.x + dx); return mat.mainTextureOffset.x; });
 		Assert.All(move(-0.5f), o => Assert.Equal(still, o));
-		var seen = move(0.1f).Skip(2).ToList();
-		Assert.All(seen.Zip(seen.Skip(1), (a, b) => (b - a + 1f) % 1f), step => Assert.Equal(1.18f * 0.06f, step, 3));
+		var seen = move(5f).Skip(2).ToList(); // 5 units a frame
+		Assert.All(seen.Zip(seen.Skip(1), (a, b) => (b - a + 1f) % 1f), step => Assert.Equal(1.18f * 0.05f, step, 3));
 		Assert.True(seen.Min() >= 0f && seen.Max() is > 0.9f and <= 1f);
+		Time.timeScale = 0f; // a lesson stops time
+		Assert.Single(move(5f).Distinct());
+		Time.timeScale = 1f;
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 

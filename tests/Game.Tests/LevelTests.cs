@@ -139,6 +139,19 @@ public class LevelTests
     }
 
     [Fact]
+    public void CoinGroupsInPlayKeepTheirCoinsWhenTheNextLevelLoads()
+    {
+        GameScene scene = GameScene.NewGame();
+        GameScene.Run(0.1f);
+        Load(0f);
+        Gen.LoadLevel(1); // the next level, at x 120
+        View(30f);
+        GameScene.Run(0.1f);
+        Assert.Equal("51.5,5.5 52.7,7.1", Coins());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
     public void ExportWritesTheLevelUnderTheRoots()
     {
         GameScene scene = GameScene.NewGame();
@@ -211,6 +224,12 @@ public class LevelTests
         Assert.Equal(0, Gen.TutorialPackagesRoot.transform.childCount);
         Assert.All(Gen.DecoratorRootT.GetComponentsInChildren<SpriteRenderer>(), r => Assert.Equal(Color.black, r.color));
         Assert.Equal("GrassCapNight GrassNight|DarkStone DarkStoneCap", Mats(Section(), v => true));
+        scene.Hero.Run();
+        GameScene.Trigger(Section().GetComponentInChildren<HeroStopPoint>(), scene.Hero);
+        Assert.False(scene.Hero.IsRunning);
+        Assert.Equal(Tutorial.ID.Invalid, Tutorial.Instance.ActiveTutorialID);
+        GameScene.Run(3.1f);
+        Assert.True(scene.Hero.IsRunning);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -224,22 +243,12 @@ public class LevelTests
         EdgeCollider2D edge = s.GetComponent<EdgeCollider2D>();
         Assert.Same(TerrainMaker.Instance.GrassMaterial, edge.sharedMaterial);
         Assert.Equal((-10f, -10f), (edge.points.First().y, edge.points.Last().y));
-        Assert.InRange(edge.points.Max(p => p.y), 2f, 6f);
-        // All grass, and the ground left of the night marker.
-        Assert.Equal("Grass GrassCap GrassCapNight|Stone StoneCap", Mats(s, v => v[0].y > -5f || Math.Max(v[0].x, v[2].x) < 100f));
+        Assert.InRange(edge.points.Max(p => p.y), 5f, 6f); // the grass follows the humps
+        Assert.Equal("Grass GrassCap|Stone StoneCap", Mats(s, v => Math.Max(v[0].x, v[2].x) < 100f));
+        Assert.Equal("GrassCapNight GrassNight|DarkStone DarkStoneCap", Mats(s, v => Math.Min(v[0].x, v[2].x) > 101f));
         Assert.Equal("100.0,0.0 80.0,4.0", At(Child(s.transform, "Night_R").transform) + " " + At(Child(s.transform, "Ghost_activator").transform));
         HeroStopPoint stop = s.GetComponentInChildren<HeroStopPoint>();
         Assert.Equal("90.0,3.0 3 FirstPuzzle 5", At(stop) + " " + stop.TimeLimit + " " + stop.TutorialID + " " + s.RespawnMarkerX);
-        Assert.Empty(EngineLoop.Exceptions);
-    }
-
-    [Fact]
-    public void NightShiftMarkerDarkensTheGroundPastIt()
-    {
-        GameScene scene = GameScene.NewGame();
-        GameScene.Run(0.1f);
-        Gen.LoadLevel(1);
-        Assert.Equal("|DarkStone DarkStoneCap", Mats(Section(), v => v[0].y < -5f && Math.Min(v[0].x, v[2].x) > 101f));
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -285,6 +294,13 @@ public class LevelTests
         View(321f);
         GameScene.Run(1f);
         Assert.False(s.gameObject.activeSelf);
+        // Reused for a plain section: none of the last level's markers or night.
+        XmlDocument doc = new XmlDocument();
+        doc.LoadXml("<level><terrain_section l_pos='0,0' r_pos='60,0'><control_points is_floating='0'><control_point pos='0,0'/><control_point pos='60,0'/></control_points></terrain_section></level>");
+        TerrainMaker.Instance.LoadFromXml(doc.DocumentElement, Gen.TerrainRootT, new Vector3(400f, 0f, 0f));
+        Assert.True(s.gameObject.activeSelf);
+        Assert.Equal(new[] { "L", "R", "Control points", "Grass segments", "Terrain segments" }, Kids(s.transform).Select(t => t.name));
+        Assert.Equal("Grass GrassCap|Stone StoneCap", Mats(s, v => true));
         Assert.Empty(EngineLoop.Exceptions);
     }
 
