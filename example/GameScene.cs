@@ -364,6 +364,32 @@ public class GameScene
         }
     }
 
+    /// <summary>
+    /// Each episode's dialogues (lines split by '|'), as its script counts on them: episode 3 hands
+    /// over at the fifth dialogue spoken, and episode 4's closing line, read with the same index as
+    /// the opening ones, is its speaker's first.
+    /// </summary>
+    static readonly string[][] OpeningDialogues =
+    {
+        new[] { "Villager: The elephant is loose!" },
+        new[] { "Villager: A storm is coming, Shambhu." },
+        new[] { "Villager: The road is closed.|Villager: Turn back, Shambhu!", "Villager: Something moves in the grass.", "Villager: A rhino!", "Villager: Nobody move.", "Villager: Run!" },
+        new string[0],
+        new[] { "Shambhu: Faster, the tiger is behind us!" }
+    };
+    static readonly string[][] ClosingDialogues = { new string[0], new string[0], new string[0], new[] { "Villager: Well done, Shambhu." }, new string[0] };
+
+    static Dialogue NewDialogue(string lines)
+    {
+        Dialogue dialogue = new Dialogue();
+        foreach (string line in lines.Split('|'))
+        {
+            dialogue.StringsList.Add(line);
+            dialogue.DurationList.Add(1.5f);
+        }
+        return dialogue;
+    }
+
     static void BuildStories(GameScene scene, StoryManager storyManager)
     {
         Transform stories = Obj("_Stories", storyManager.transform).transform;
@@ -391,14 +417,16 @@ public class GameScene
                 ic.SceneAnimations = new[] { "scene0", "scene1", "scene2", "scene3", "scene4", "scene5" };
                 story.Characters[(int)c] = charObj;
                 charObj.SetActive(false);
-                if (c == Story.Character.Villager1)
-                {
-                    Obj("chat_pointer", charObj.transform).AddComponent<PolygonCollider2D>().enabled = false;
-                    StoryCharDialogueController dialogue = charObj.AddComponent<StoryCharDialogueController>();
-                    dialogue.DialogueList.Add(new Dialogue { StringsList = { "Villager: The elephant is loose!", "Villager: Run, Shambhu!" }, DurationList = { 1.5f, 3f } });
-                    dialogue.EndDialogueList.Add(new Dialogue { StringsList = { "Villager: Well done, Shambhu." }, DurationList = { 2f } });
-                }
             }
+
+            // The episode's speaker, with the chat pointer that its animation shows as it speaks.
+            Transform speaker = story.Characters[(int)(id == 5 ? Story.Character.Shambhu : Story.Character.Villager1)].transform;
+            Obj("chat_pointer", speaker).AddComponent<PolygonCollider2D>().enabled = false;
+            StoryCharDialogueController dialogue = speaker.gameObject.AddComponent<StoryCharDialogueController>();
+            foreach (string lines in OpeningDialogues[id - 1])
+                dialogue.DialogueList.Add(NewDialogue(lines));
+            foreach (string lines in ClosingDialogues[id - 1])
+                dialogue.EndDialogueList.Add(NewDialogue(lines));
         }
 
         Story1 story1 = (Story1)scene.Stories[0];

@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Spine.Unity;
 using UnityEngine;
 
 /// <summary>
-/// The start: does Unity's part. It builds the scene, plays episode 1 as a player would (the story
-/// menu, the cut-scenes, the level with its coins, enemies and tutorials, the end), delivers the
-/// physics messages as the hero meets things, and prints what the game did.
+/// The start: does Unity's part. It builds the scene, plays episode N (the first argument, 1 when
+/// none is given) as a returning player would (the story menu, the cut-scenes with their subtitles,
+/// the level with its coins, enemies and tutorials, the end), delivers the physics messages as the
+/// hero meets things, and prints what the game did.
 /// </summary>
 public static class Program
 {
@@ -14,29 +16,28 @@ public static class Program
     static HashSet<string> Touching = new HashSet<string>();
     static float Clock;
 
-    public static int Main()
+    public static int Main(string[] args)
     {
+        int episode = args.Length > 0 ? int.Parse(args[0]) : 1;
         Debug.Quiet = true;
         Clock = 0f;
         Touching.Clear();
         Scene = GameScene.NewGame();
-        Tick(0.5f);
-
         StoryScreen storyScreen = InGameUIManager.Instance.GetPopUpScreen(PopUpScreenID.StoryScreen).GetComponent<StoryScreen>();
+        StoryMenuItem item = storyScreen.PageRootT.GetChild(episode - 1).GetComponent<StoryMenuItem>();
+        // A returning player: the saved coins pay for the episode.
+        GameDataManager.Instance.TotalCoins = item.CoinsToUnlock;
+        Tick(0.5f);
         Print("Story menu open with " + storyScreen.StoryItemList.Count + " episodes; coins: " + GameDataManager.Instance.TotalCoins);
 
-        StoryMenuItem episode1 = storyScreen.StoryItemList[0].GetComponent<StoryMenuItem>();
-        episode1.TryUnlock();
-        Print("Episode 1 unlocked (free); the player selects it");
-        episode1.Select();
-
-        // A soldier with a golden shield waits early in the level.
-        GameObject soldier = new GameObject("Soldier");
-        soldier.transform.position = new Vector3(25f, 3f, 0f);
-        new GameObject("NShield").transform.parent = soldier.transform;
-        new GameObject("GShield").transform.parent = soldier.transform;
-        soldier.AddComponent<BoxCollider2D>().isTrigger = true;
-        soldier.AddComponent<Soldier>().SetGoldenShield(true);
+        item.TryUnlock();
+        for (int page = 1; page < episode; page++)
+        {
+            storyScreen.GotoNextPage();
+            Tick(0.5f);
+        }
+        Print("Episode " + episode + " unlocked for " + item.CoinsToUnlock + " coins; the player selects it on page " + episode);
+        item.Select();
 
         Story story = StoryManager.Instance.ActiveStory;
         string cast = "";
@@ -49,6 +50,7 @@ public static class Program
         bool playerActed = false;
         float closingStart = -1f;
         string notice = "";
+        string subtitle = "";
 
         while (Clock < 120f && !menuShown)
         {
@@ -64,9 +66,21 @@ public static class Program
             }
             cast = nowCast;
 
+            // The characters' animations show their chat pointers 4 s of every 5 s.
+            foreach (PolygonCollider2D pointer in UnityEngine.Object.FindObjectsOfType<PolygonCollider2D>().Where(p => p.name == "chat_pointer"))
+                pointer.enabled = Clock % 5f < 4f;
+
+            string nowSubtitle = InGameUIManager.Instance.StorySubtitleText.text;
+            if (nowSubtitle != subtitle && nowSubtitle != "")
+                Print("Subtitle: \"" + nowSubtitle + "\"");
+            subtitle = nowSubtitle;
+
             if (hero.IsRunning && !wasRunning && Scene.TouchStopper.transform.position.x < -999f)
             {
                 PrintLevel();
+                // A soldier with a golden shield waits before each enemy.
+                foreach (Transform enemy in LevelXmlGenerator.Instance.EnemiesRootT)
+                    AddSoldier(enemy.position.x - 15f);
                 // The end of the level, where the story's end is triggered.
                 Scene.TouchStopper.transform.position = new Vector3(LevelXmlGenerator.Instance.LevelPositionOffset.x - 5f, 3f, 0f);
             }
@@ -105,21 +119,32 @@ public static class Program
                 tutorial = Tutorial.Instance.ActiveTutorialID;
             }
 
-            // The closing scene's chase is long; the player skips to the end.
-            if (closingStart >= 0f && Clock - closingStart > 3f)
+            // A closing scene that loops (a chase) runs on; the player skips to the end.
+            if (closingStart >= 0f && Clock - closingStart > 3f
+                && story.Characters.Any(c => c != null && c.activeSelf && c.GetComponent<SkeletonAnimation>().state.GetCurrent(0).Loop))
             {
                 Print("The player skips the rest of the closing scene");
                 StoryManager.Instance.SkipStory();
                 closingStart = float.MaxValue;
             }
 
-            menuShown = closingStart >= 0f && storyScreen.gameObject.activeSelf;
+            menuShown = story.IsStoryOver && storyScreen.gameObject.activeSelf;
         }
 
         Print("Story complete: " + (menuShown ? "the story menu shows again" : "not reached"));
         Print("Coins banked: " + GameDataManager.Instance.TotalCoins + " (" + GameDataManager.Instance.CollectedCoinCount + " left in the run)");
         Print("Script errors: " + EngineLoop.Exceptions.Count);
         return menuShown && EngineLoop.Exceptions.Count == 0 ? 0 : 1;
+    }
+
+    static void AddSoldier(float x)
+    {
+        GameObject soldier = new GameObject("Soldier");
+        soldier.transform.position = new Vector3(x, 3f, 0f);
+        new GameObject("NShield").transform.parent = soldier.transform;
+        new GameObject("GShield").transform.parent = soldier.transform;
+        soldier.AddComponent<BoxCollider2D>().isTrigger = true;
+        soldier.AddComponent<Soldier>().SetGoldenShield(true);
     }
 
     static void Tick(float seconds)

@@ -83,10 +83,18 @@ public class Story : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The story starts: its speakers begin their dialogue again from the first line.
+    /// </summary>
     public virtual void Play()
     {
         _IsRunning = true;
         StoryManager.Instance.ResetDialogueAudio();
+        foreach (GameObject go in Characters)
+        {
+            if (go != null && go.GetComponent<StoryCharDialogueController>() != null)
+                go.GetComponent<StoryCharDialogueController>().ResetDialogue();
+        }
         MainCameraScript.Instance.SetTarget(null, 0f, 0f);
     }
 
@@ -147,8 +155,6 @@ public class Story : MonoBehaviour
     protected void PauseStoryAndStartGame()
     {
         DisableStoryElements();
-        Vector3 p = MainCameraScript.Instance.transform.position;
-        MainCameraScript.Instance.transform.position = new Vector3(p.x, CameraBaseY, p.z);
         GameManager.Instance.PauseStoryAndStartGame();
     }
 
@@ -248,7 +254,8 @@ public class Story : MonoBehaviour
     }
 
     /// <summary>
-    /// The cast is hidden and the scenes' timers stop.
+    /// The cast is hidden, the scenes' timers stop, the subtitle is cleared and the camera is back
+    /// at its base height.
     /// </summary>
     public virtual void DisableStoryElements()
     {
@@ -259,5 +266,8 @@ public class Story : MonoBehaviour
                 go.SetActive(false);
         }
         _IsRunning = false;
+        InGameUIManager.Instance.SetStorySubtitleText(string.Empty);
+        Vector3 p = MainCameraScript.Instance.transform.position;
+        MainCameraScript.Instance.transform.position = new Vector3(p.x, CameraBaseY, p.z);
     }
 }

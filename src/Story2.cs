@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Episode 2: a single opening scene, then the level; the ghost is deployed on request.
+/// Episode 2: a single opening scene, then the level, which ends the story once the hero is past
+/// the view; the ghost is deployed on request.
 /// </summary>
 public class Story2 : Story
 {
@@ -144,5 +145,13 @@ public class Story2 : Story
 
     public override void EndStory()
     {
+        Hero heroScript = GameManager.Instance.HeroScript;
+        // With no closing scene, the story completes once the hero is past the view.
+        StartCoroutine(heroScript.NotifyOnCrossTarget(MainCameraScript.Instance.MaxX, () =>
+        {
+            heroScript.StandIdle();
+            PlayClosingScene();
+            StartCoroutine(GameManager.Instance.CompleteStoryAfter(0.0f));
+        }));
     }
 }

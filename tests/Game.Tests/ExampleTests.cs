@@ -4,8 +4,13 @@ using Xunit;
 
 public class ExampleTests
 {
-    [Fact]
-    public void PlayThroughRunsEpisodeOneFromMenuToBankedCoins()
+    [Theory]
+    [InlineData(1)]
+    [InlineData(2)]
+    [InlineData(3)]
+    [InlineData(4)]
+    [InlineData(5)]
+    public void PlayThroughRunsTheEpisodeFromMenuToBankedCoins(int episode)
     {
         StringWriter output = new StringWriter();
         TextWriter console = Console.Out;
@@ -13,7 +18,7 @@ public class ExampleTests
         int result;
         try
         {
-            result = Program.Main();
+            result = Program.Main(new[] { episode.ToString() });
         }
         finally
         {
@@ -21,6 +26,7 @@ public class ExampleTests
         }
         string text = output.ToString();
         Assert.Equal(0, result);
+        Assert.Contains("Subtitle: ", text);
         Assert.Contains("The story hands over to level 1", text);
         Assert.Contains("Coin collected", text);
         Assert.Contains("Mission notice: \"Kill 1 enemies\" completed", text);

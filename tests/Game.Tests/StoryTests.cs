@@ -223,14 +223,14 @@ public class StoryTests
         GameScene.Run(0.3f);
         Pointer(story).enabled = true;
         GameScene.Run(0.1f);
-        Assert.Equal("Villager: The elephant is loose!", Subtitle());
+        Assert.Equal("Villager: The road is closed.", Subtitle());
         Assert.Equal(new[] { "St0ry3_1" }, Sounds("St0ry"));
         GameScene.Run(1.8f); // a 1.5 s line stays 2 s
-        Assert.Equal("Villager: The elephant is loose!", Subtitle());
+        Assert.Equal("Villager: The road is closed.", Subtitle());
         GameScene.Run(0.2f);
-        Assert.Equal("Villager: Run, Shambhu!", Subtitle());
-        GameScene.Run(2.8f);
-        Assert.Equal("Villager: Run, Shambhu!", Subtitle());
+        Assert.Equal("Villager: Turn back, Shambhu!", Subtitle());
+        GameScene.Run(1.8f);
+        Assert.Equal("Villager: Turn back, Shambhu!", Subtitle());
         GameScene.Run(0.3f);
         Assert.Equal("", Subtitle());
         Assert.Empty(EngineLoop.Exceptions);
@@ -242,14 +242,12 @@ public class StoryTests
         GameScene scene = GameScene.NewGame();
         GameScene.Run(0.1f);
         Story story = Start(3);
-        story.Characters[(int)Villager1].GetComponent<StoryCharDialogueController>().DialogueList.Add(new Dialogue { StringsList = { "Villager: Hurry!" }, DurationList = { 2f } });
         PolygonCollider2D pointer = Pointer(story);
         pointer.enabled = true;
         GameScene.Run(3f); // the pointer stays shown: no next line
-        Assert.Equal("Villager: Run, Shambhu!", Subtitle());
+        Assert.Equal("Villager: Turn back, Shambhu!", Subtitle());
         Blink(pointer);
-        Assert.Equal("Villager: Hurry!", Subtitle());
-        Blink(pointer); // no lines left
+        Assert.Equal("Villager: Something moves in the grass.", Subtitle());
         Assert.Equal(new[] { "St0ry3_1", "St0ry3_2" }, Sounds("St0ry"));
         Assert.Empty(EngineLoop.Exceptions);
     }
@@ -268,8 +266,21 @@ public class StoryTests
         GameScene.Run(0.1f);
         Assert.Equal("Villager: Well done, Shambhu.", Subtitle());
         Assert.Equal(new[] { "St0ry4_1" }, Sounds("St0ry"));
+        Blink(Pointer(story));
         GameScene.Run(1f); // Story4 heard line 0: the camera comes down
         Assert.True(Cam.y < 12.5f);
+        StoryManager.Instance.SkipStory(); // in the middle of the line
+        GameScene.Run(0.1f);
+        Assert.True(Menu().gameObject.activeSelf);
+        Assert.Equal(("", 5f), (Subtitle(), Cam.y));
+        story = Start(4); // played again in the same scene
+        GameScene.Run(1f);
+        Assert.Equal(5f, Cam.y);
+        ReachLevelEnd(scene);
+        GameScene.Run(0.3f);
+        Pointer(story).enabled = true;
+        GameScene.Run(0.1f);
+        Assert.Equal("Villager: Well done, Shambhu.", Subtitle());
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -332,7 +343,7 @@ public class StoryTests
     }
 
     [Fact]
-    public void Story2_HandsOverAfterSceneOneDeploysTheGhostAndHasNoClosingScene()
+    public void Story2_HandsOverAfterSceneOneDeploysTheGhostAndEndsPastTheView()
     {
         GameScene scene = GameScene.NewGame();
         GameScene.Run(0.1f);
@@ -351,15 +362,16 @@ public class StoryTests
         Assert.Equal(pos, story.GhostCharacter.transform.position);
         GameScene.Run(0.5f);
         Assert.True(story.GhostCharacter.transform.position.x < pos.x);
-        GameScene.Trigger(scene.TouchStopper.transform, scene.Hero);
-        GameScene.Run(5f);
-        Assert.True(scene.Hero.IsRunning);
-        Assert.False(story.IsStoryOver);
+        GameManager.Instance.UpdateCoinCollectCount(3);
+        ReachLevelEnd(scene);
+        GameScene.Run(0.1f);
+        Assert.True(story.IsStoryOver && Menu().gameObject.activeSelf);
+        Assert.Equal(3, GameDataManager.Instance.TotalCoins);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
     [Fact]
-    public void Story3_HandsOverEightSecondsAfterDialogueFourAndEndsWhenShambhu2Finishes()
+    public void Story3_HandsOverEightSecondsAfterItsFifthDialogueAndEndsWhenShambhu2Finishes()
     {
         GameScene scene = GameScene.NewGame();
         GameScene.Run(0.1f);
@@ -370,16 +382,17 @@ public class StoryTests
         Assert.True(X(story, Car) < -75f);
         Assert.True(Cam.x < X(story, Car));
         for (int i = 0; i < 5; i++)
-            StoryManager.Instance.NextDialogueAudioID();
+            Blink(Pointer(story)); // the scene's five dialogues
+        Assert.Equal("Villager: Run!", Subtitle());
         float carX = X(story, Car), rhinoX = X(story, Rhino);
-        GameScene.Run(4.4f);
+        GameScene.Run(4.3f);
         Assert.Equal(carX, X(story, Car));
         Assert.Equal(rhinoX, X(story, Rhino));
         GameScene.Run(0.3f);
         Assert.True(X(story, Rhino) > rhinoX);
-        GameScene.Run(3.1f);
+        GameScene.Run(3f);
         Assert.False(scene.Hero.IsRunning);
-        GameScene.Run(0.3f);
+        GameScene.Run(0.4f);
         AssertCast(story);
         Assert.True(scene.Hero.IsRunning);
         ReachLevelEnd(scene);
