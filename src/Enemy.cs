@@ -396,6 +396,12 @@ public class Enemy : PoolableObject {
 			WWisePlayer.Instance.PostSoundEvent(this.gameObject, "Crow_Hurt", false);
 			Die();
 			break;
+
+		case "Player":
+			// Only an idle enemy ends the run; a dying or flying-away one harms no one.
+			if( MyState == State.Idle )
+				GameManager.Instance.NotifyEnemyCollisionWithHero();
+			break;
 		}
 	}
 

@@ -83,8 +83,13 @@ public class GameManager : MonoBehaviour
         PrevCameraX = cameraX;
 
         float heroX = HeroTransform.position.x;
+        float prevDistance = RunDistance;
         RunDistance += Mathf.Max(0f, heroX - PrevHeroX);
         PrevHeroX = heroX;
+        if (prevDistance < 500f && RunDistance >= 500f)
+            AchievementsManager.Instance.OnRun500Meter();
+        if (prevDistance < 3000f && RunDistance >= 3000f)
+            AchievementsManager.Instance.OnRun3000Meter();
 
         // The next level of the run is loaded as the hero reaches the end of this one.
         if (RunLevelIndex < RunLevelList.Count - 1 && heroX > LevelEndX)
@@ -111,6 +116,21 @@ public class GameManager : MonoBehaviour
         GameDataManager.Instance.CollectedCoinCount = 0;
         RunDistance = 0f;
         StoryManager.Instance.ActiveStory.Play();
+    }
+
+    /// <summary>
+    /// Retry, on the pause and game-over screens: they close, and the active episode starts again as
+    /// when it is selected on the story menu.
+    /// </summary>
+    public void RetryStory()
+    {
+        InGameUIManager.Instance.TurnPauseScreen(false);
+        InGameUIManager.Instance.GetPopUpScreen(PopUpScreenID.GameOver).SetActive(false);
+        StopAllCoroutines();
+        HeroScript.StandIdle();
+        StoryManager.Instance.DisableStoryElements();
+        StoryManager.Instance.ChooseStory(StoryManager.Instance.ActiveStory.ID);
+        StartStory();
     }
 
     /// <summary>
@@ -163,13 +183,14 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// After the delay the story is over: the run's coins are banked and the story menu shows
-    /// again.
+    /// After the delay the story is over: the run's coins are banked, its distance goes to the
+    /// leaderboard and the story menu shows again.
     /// </summary>
     public IEnumerator CompleteStoryAfter(float delay)
     {
         yield return new WaitForSeconds(delay);
         GameDataManager.Instance.BankCollectedCoins();
+        PlayFabManager.Instance.UpdatePlayerScore((int)RunDistance);
         StoryManager.Instance.DisableStoryElements();
         InGameUIManager.Instance.TurnStoryScreen(true);
     }
@@ -194,12 +215,23 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The run ends: its coins are banked and the game-over screen shows the distance and coins.
+    /// An enemy reached the hero: the run ends, and the revive screen offers to go on.
+    /// </summary>
+    public void NotifyEnemyCollisionWithHero()
+    {
+        HeroScript.StandIdle();
+        InGameUIManager.Instance.TurnReviveScreen(true);
+    }
+
+    /// <summary>
+    /// The run ends: its coins are banked, its distance goes to the leaderboard and the game-over
+    /// screen shows the distance and coins.
     /// </summary>
     public void NotifyCancelRevive()
     {
         int nCoins = GameDataManager.Instance.CollectedCoinCount;
         GameDataManager.Instance.BankCollectedCoins();
+        PlayFabManager.Instance.UpdatePlayerScore((int)RunDistance);
         HeroScript.StandIdle();
         InGameUIManager.Instance.GetPopUpScreen(PopUpScreenID.Revive).SetActive(false);
         GameObject gameOverScreen = InGameUIManager.Instance.GetPopUpScreen(PopUpScreenID.GameOver);

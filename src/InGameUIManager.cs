@@ -61,6 +61,24 @@ public class InGameUIManager : MonoBehaviour
             screen.Display(aroundPlayer);
     }
 
+    /// <summary>
+    /// The pause and resume buttons: time stops while the pause screen shows.
+    /// </summary>
+    public void TurnPauseScreen(bool isOn)
+    {
+        PauseScreen screen = TurnScreen<PauseScreen>(PopUpScreenID.Pause, isOn);
+        if (isOn)
+            screen.Display();
+        Time.timeScale = isOn ? 0f : 1f;
+    }
+
+    public void TurnReviveScreen(bool isOn)
+    {
+        ReviveScreen screen = TurnScreen<ReviveScreen>(PopUpScreenID.Revive, isOn);
+        if (isOn)
+            screen.Display();
+    }
+
     public void TurnNameEntryScreen(bool isOn)
     {
         TurnScreen<NameEntryScreen>(PopUpScreenID.NameEntry, isOn);

@@ -54,7 +54,8 @@ public class LeaderboardController : MonoBehaviour
 
             if (aroundPlayer)
             {
-                GetLeaderboardAroundPlayerRequest request = new GetLeaderboardAroundPlayerRequest { StatisticName = StatisticName, MaxResultsCount = MaxResultsCount };
+                // As many entries as the screen has rows, so that the player's own is among them.
+                GetLeaderboardAroundPlayerRequest request = new GetLeaderboardAroundPlayerRequest { StatisticName = StatisticName, MaxResultsCount = Screen.EntriesList.Count };
                 PlayFabClientAPI.GetLeaderboardAroundPlayer(request, r => ShowEntries(r.Leaderboard), ShowError);
             }
             else

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using PlayFab;
 using PlayFab.ClientModels;
 using UnityEngine;
@@ -79,6 +80,16 @@ public class PlayFabManager : MonoBehaviour
             GameDataManager.Instance.SetPlayerProfileName(result.DisplayName);
             PlayerPrefs.DeleteKey("playfab_name_to_update");
         }, OnPlayFabError);
+    }
+
+    /// <summary>
+    /// A run's score goes to the leaderboard as the player's statistic.
+    /// </summary>
+    public void UpdatePlayerScore(int score)
+    {
+        StatisticUpdate update = new StatisticUpdate { StatisticName = LeaderboardController.Instance.StatisticName, Value = score };
+        UpdatePlayerStatisticsRequest request = new UpdatePlayerStatisticsRequest { Statistics = new List<StatisticUpdate> { update } };
+        PlayFabClientAPI.UpdatePlayerStatistics(request, result => { }, OnPlayFabError);
     }
 
     void OnPlayFabError(PlayFabError error)

@@ -143,6 +143,26 @@ namespace PlayFab
             PlayFabHttp.Send(() => resultCallback(new UpdateUserTitleDisplayNameResult { DisplayName = request.DisplayName }));
         }
 
+        /// <summary>
+        /// Each statistic is a leaderboard that keeps the player's highest value.
+        /// </summary>
+        public static void UpdatePlayerStatistics(UpdatePlayerStatisticsRequest request, Action<UpdatePlayerStatisticsResult> resultCallback, Action<PlayFabError> errorCallback)
+        {
+            if (!IsClientLoggedIn())
+            {
+                Fail(errorCallback, "Must be logged in to call this method");
+                return;
+            }
+            Dictionary<string, int> statistics = PlayFabTitle.Find(PlayFabTitle.LoggedInPlayFabId).Statistics;
+            foreach (StatisticUpdate update in request.Statistics)
+            {
+                int best;
+                if (!statistics.TryGetValue(update.StatisticName, out best) || update.Value > best)
+                    statistics[update.StatisticName] = update.Value;
+            }
+            PlayFabHttp.Send(() => resultCallback(new UpdatePlayerStatisticsResult()));
+        }
+
         public static void GetLeaderboard(GetLeaderboardRequest request, Action<GetLeaderboardResult> resultCallback, Action<PlayFabError> errorCallback)
         {
             if (!IsClientLoggedIn())

@@ -38,6 +38,21 @@ namespace PlayFab.ClientModels
         public int? MaxResultsCount;
     }
 
+    public class StatisticUpdate
+    {
+        public string StatisticName;
+        public int Value;
+    }
+
+    public class UpdatePlayerStatisticsRequest
+    {
+        public List<StatisticUpdate> Statistics;
+    }
+
+    public class UpdatePlayerStatisticsResult
+    {
+    }
+
     public class PlayerLeaderboardEntry
     {
         public string PlayFabId;

@@ -103,6 +103,9 @@ public class GameFlowTests
 		GameScene.Collide(enemy, Body("Crate", 0f, 5f));
 		GameScene.Collide(enemy, Body("Crate", 0f, 5f));
 		Assert.Equal(1f, Kills.Progress);
+		scene.Hero.Run();
+		GameScene.Trigger(enemy, scene.Hero); // a dying enemy harms no one
+		Assert.True(scene.Hero.IsRunning);
 		var crate = Body("Crate", 0f, 5f);
 		var d = Body("Untagged", 0f, 5f, crate).gameObject.AddComponent<EnemyDestructor>();
 		var third = NewEnemy();

@@ -10,6 +10,8 @@ public class ScreensTests
 {
     const string ShieldAch = "YOUR_ACHIEVEMENT_ID_USE_SHIELD_20_TIMES";
     const string CollectorAch = "YOUR_ACHIEVEMENT_ID_COLLECTOR";
+    const string Run500Ach = "YOUR_ACHIEVEMENT_ID_RUN_500_M";
+    const string Run3000Ach = "YOUR_ACHIEVEMENT_ID_RUN_3000_M";
 
     static GameDataManager Data => GameDataManager.Instance;
     static InGameUIManager UI => InGameUIManager.Instance;
@@ -37,6 +39,17 @@ public class ScreensTests
         Assert.True(GameManager.Instance.HeroScript.IsRunning);
     }
 
+    // An idle enemy in the hero's way ends the run.
+    static void HitByEnemy(GameScene scene)
+    {
+        Enemy enemy = PoolManager.Instance.FindInActiveObjectOfType(ObjectPool.PoolType.Enemy).GetComponent<Enemy>();
+        enemy.transform.position = scene.Hero.transform.position;
+        enemy.Deploy(false);
+        GameScene.Trigger(enemy, scene.Hero);
+        Assert.False(scene.Hero.IsRunning);
+        Assert.True(Shown(Id.Revive));
+    }
+
     // No energy left; the regain clock started secondsAgo.
     static void NoEnergy(double secondsAgo)
     {
@@ -44,7 +57,7 @@ public class ScreensTests
         PlayerPrefs.SetString("energy_regain_start", DateTime.UtcNow.AddSeconds(-secondsAgo).Ticks.ToString());
     }
 
-    [Fact] // Job 1: pause shows missions, banked + collected coins, Retry with energy.
+    [Fact] // Job 1: pause stops time, shows missions, banked + collected coins, Retry with energy; resume.
     public void PauseShowsMissionsCoinsAndRetry()
     {
         GameScene scene = GameScene.NewGame();
@@ -52,8 +65,9 @@ public class ScreensTests
         Data.TotalCoins = 500;
         GameManager.Instance.UpdateCoinCollectCount(37);
         GameManager.Instance.UpdateMissionStatus(MissionID.KillEnemy, 2);
-        PauseScreen pause = Open<PauseScreen>(Id.Pause);
-        pause.Display();
+        UI.TurnPauseScreen(true);
+        PauseScreen pause = Screen<PauseScreen>(Id.Pause);
+        Assert.Equal(0f, Time.timeScale);
         Transform missions = pause.transform.Find("Missions");
         Assert.True(missions.gameObject.activeSelf);
         Assert.False(pause.ShikariBanner.activeSelf);
@@ -61,6 +75,9 @@ public class ScreensTests
         Assert.False(missions.GetChild(1).gameObject.activeSelf);
         Assert.Equal("537", pause.CoinCountText.text);
         Assert.True(pause.RetryButtonObj.activeSelf);
+        UI.TurnPauseScreen(false);
+        Assert.False(Shown(Id.Pause));
+        Assert.Equal(1f, Time.timeScale);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -140,9 +157,8 @@ public class ScreensTests
         Data.TotalCoins = 150;
         StartRun();
         float levelEnd = LevelXmlGenerator.Instance.LevelPositionOffset.x;
-        scene.Hero.StandIdle();
-        ReviveScreen rs = Open<ReviveScreen>(Id.Revive);
-        rs.Display();
+        HitByEnemy(scene);
+        ReviveScreen rs = Screen<ReviveScreen>(Id.Revive);
         Assert.True(rs.CoinButtonObj.activeSelf && rs.VideoButtonObj.activeSelf);
         Assert.Equal(-140f, rs.CoinButtonObj.transform.localPosition.x);
         Assert.Equal(140f, rs.VideoButtonObj.transform.localPosition.x);
@@ -163,9 +179,8 @@ public class ScreensTests
         Data.TotalCoins = 99;
         StartRun();
         float levelEnd = LevelXmlGenerator.Instance.LevelPositionOffset.x;
-        scene.Hero.StandIdle();
-        ReviveScreen rs = Open<ReviveScreen>(Id.Revive);
-        rs.Display();
+        HitByEnemy(scene);
+        ReviveScreen rs = Screen<ReviveScreen>(Id.Revive);
         Assert.False(rs.CoinButtonObj.activeSelf);
         Assert.True(rs.VideoButtonObj.activeSelf);
         Assert.Equal(0f, rs.VideoButtonObj.transform.localPosition.x);
@@ -177,8 +192,8 @@ public class ScreensTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    [Fact] // Cancel: the run's coins banked, game over shows distance and coins, no Retry without energy.
-    public void CancelReviveShowsGameOverWithRunDistanceAndCoins()
+    [Fact] // Cancel: the run's coins banked, game over shows distance and coins; Retry runs the episode again.
+    public void CancelReviveShowsGameOverWithRunDistanceAndCoinsAndRetryStartsAgain()
     {
         GameScene scene = GameScene.NewGame();
         GameScene.Run(0.1f);
@@ -188,18 +203,21 @@ public class ScreensTests
         GameScene.Run(1f);
         int distance = (int)(scene.Hero.transform.position.x - startX);
         GameManager.Instance.UpdateCoinCollectCount(7);
-        NoEnergy(0);
-        ReviveScreen rs = Open<ReviveScreen>(Id.Revive);
-        rs.Display();
-        rs.CancelRevive();
+        HitByEnemy(scene);
+        Screen<ReviveScreen>(Id.Revive).CancelRevive();
         GameOverScreen go = Screen<GameOverScreen>(Id.GameOver);
         Assert.False(Shown(Id.Revive));
         Assert.True(Shown(Id.GameOver));
         Assert.Equal(distance + " m", go.DistanceText.text);
         Assert.Equal("7", go.CoinText.text);
         Assert.Equal(17, Data.TotalCoins);
-        Assert.False(go.RetryButtonObj.activeSelf);
-        Assert.False(scene.Hero.IsRunning);
+        Assert.True(go.RetryButtonObj.activeSelf);
+        GameManager.Instance.UpdateCoinCollectCount(2);
+        GameManager.Instance.RetryStory();
+        Assert.False(Shown(Id.GameOver));
+        Assert.Equal((3, 0), (PlayerPrefs.GetInt("energy"), Data.CollectedCoinCount));
+        GameScene.Run(0.1f);
+        Assert.True(StoryManager.Instance.IsStoryRunning && !scene.Hero.IsRunning);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -315,10 +333,13 @@ public class ScreensTests
         GameScene.Run(0.1f);
         for (int i = 1; i <= 12; i++)
             PlayFabTitle.AddPlayer("P" + i).Statistics["Score"] = 1300 - 100 * i;
-        PlayFabTitle.Player me = PlayFabTitle.Find(PlayFabManager.Instance.PlayFabId);
-        me.DisplayName = "Shambhu";
-        me.Statistics["Score"] = 650;
+        PlayFabTitle.Find(PlayFabManager.Instance.PlayFabId).DisplayName = "Shambhu";
         Data.SetPlayerProfileName("Shambhu");
+        StartRun(); // a run of 650 m ends
+        scene.Hero.transform.position += new Vector3(650f, 0f, 0f);
+        GameScene.Run(0.05f);
+        GameManager.Instance.NotifyCancelRevive();
+        string score = Screen<GameOverScreen>(Id.GameOver).DistanceText.text.Replace(" m", "");
         UI.TurnLeaderboardScreen(true, false);
         LeaderboardScreen s = Screen<LeaderboardScreen>(Id.Leaderboard);
         Assert.True(s.LoadingText.activeSelf);
@@ -329,15 +350,16 @@ public class ScreensTests
         Assert.Equal("4  P4", Row(s, 3, "Name"));
         Assert.Same(s.BlueBar, Bar(s, 3));
         Assert.Equal("7  Shambhu", Row(s, 4, "Name"));
-        Assert.Equal("650", Row(s, 4, "Score"));
+        Assert.Equal(score, Row(s, 4, "Score"));
         Assert.Same(s.GreenBar, Bar(s, 4));
 
-        UI.TurnLeaderboardScreen(true, true);
+        UI.TurnLeaderboardScreen(true, true); // as many entries as rows, the player in the middle
         GameScene.Run(0.1f);
-        Assert.Equal("3  P3", Row(s, 0, "Name"));
+        Assert.Equal("5  P5", Row(s, 0, "Name"));
         Assert.Same(s.BlueBar, Bar(s, 0));
-        Assert.Equal("7  Shambhu", Row(s, 4, "Name"));
-        Assert.Same(s.GreenBar, Bar(s, 4));
+        Assert.Equal(("7  Shambhu", score), (Row(s, 2, "Name"), Row(s, 2, "Score")));
+        Assert.Same(s.GreenBar, Bar(s, 2));
+        Assert.Equal("9  P8", Row(s, 4, "Name"));
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -407,6 +429,22 @@ public class ScreensTests
         Assert.Equal(1, PlayerPrefs.GetInt(CollectorAch + "completed"));
         Assert.True(AchievementsManager.Instance.ShowAchievement());
         Assert.Equal(ui + 1, Social.AchievementsUIShown);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact] // The run's distance unlocks the 500 m and 3000 m achievements, once each.
+    public void RunDistanceUnlocksItsAchievements()
+    {
+        GameScene scene = GameScene.NewGame();
+        GameScene.Run(0.1f);
+        StartRun();
+        int reported = Social.ReportedAchievements.Count;
+        foreach (float dx in new[] { 480f, 30f, 2500f, 100f })
+        {
+            scene.Hero.transform.position += new Vector3(dx, 0f, 0f);
+            GameScene.Run(0.05f);
+        }
+        Assert.Equal(new[] { Run500Ach, Run3000Ach }, Social.ReportedAchievements.Skip(reported));
         Assert.Empty(EngineLoop.Exceptions);
     }
 
