@@ -143,6 +143,13 @@ public class Story2 : Story
         Characters[(int)chr].GetComponent<IntroCharacter>().PlayAnimation(sceneNum, loop);
     }
 
+    public override void DisableStoryElements()
+    {
+        base.DisableStoryElements();
+        // The ghost is not in Characters, so it has to be hidden here.
+        GhostCharacter.gameObject.SetActive(false);
+    }
+
     public override void EndStory()
     {
         Hero heroScript = GameManager.Instance.HeroScript;

@@ -367,6 +367,9 @@ public class StoryTests
         GameScene.Run(0.1f);
         Assert.True(story.IsStoryOver && Menu().gameObject.activeSelf);
         Assert.Equal(3, GameDataManager.Instance.TotalCoins);
+        Assert.False(story.GhostCharacter.gameObject.activeSelf);
+        Start(2); // the replay's opening scene has no ghost
+        Assert.False(story.GhostCharacter.gameObject.activeSelf);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
