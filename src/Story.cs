@@ -92,8 +92,9 @@ public class Story : MonoBehaviour
         StoryManager.Instance.ResetDialogueAudio();
         foreach (GameObject go in Characters)
         {
-            if (go != null && go.GetComponent<StoryCharDialogueController>() != null)
-                go.GetComponent<StoryCharDialogueController>().ResetDialogue();
+            StoryCharDialogueController dialogue = go != null ? go.GetComponent<StoryCharDialogueController>() : null;
+            if (dialogue != null)
+                dialogue.ResetDialogue();
         }
         MainCameraScript.Instance.SetTarget(null, 0f, 0f);
     }
