@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 /// <summary>
@@ -233,8 +234,8 @@ public class CoinController : MonoBehaviour
 
             coinControllerXml.SetAttribute("is_diagonal", cc.IsDiagonal ? "1" : "0");
             // Coordinates keep two decimals, so positions round to 0.01 on the round trip.
-            coinControllerXml.SetAttribute("min_point", string.Format("{0:0.00}", cc.MinT.position.x) + "," + string.Format("{0:0.00}", cc.MinT.position.y) + "," + string.Format("{0:0.00}", cc.MinT.position.z));
-            coinControllerXml.SetAttribute("max_point", string.Format("{0:0.00}", cc.MaxT.position.x) + "," + string.Format("{0:0.00}", cc.MaxT.position.y) + "," + string.Format("{0:0.00}", cc.MaxT.position.z));
+            coinControllerXml.SetAttribute("min_point", string.Format(CultureInfo.InvariantCulture, "{0:0.00}", cc.MinT.position.x) + "," + string.Format(CultureInfo.InvariantCulture, "{0:0.00}", cc.MinT.position.y) + "," + string.Format(CultureInfo.InvariantCulture, "{0:0.00}", cc.MinT.position.z));
+            coinControllerXml.SetAttribute("max_point", string.Format(CultureInfo.InvariantCulture, "{0:0.00}", cc.MaxT.position.x) + "," + string.Format(CultureInfo.InvariantCulture, "{0:0.00}", cc.MaxT.position.y) + "," + string.Format(CultureInfo.InvariantCulture, "{0:0.00}", cc.MaxT.position.z));
         }
 
         return coinGroupListXml;
@@ -291,7 +292,7 @@ public class CoinController : MonoBehaviour
         MyState = State.PreActive;
     }
 
-    void Disable()
+    void OnDisable()
     {
         StopAllCoroutines();
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -74,9 +75,9 @@ public class Decorator : MonoBehaviour
             // Type is written by enum name, which StringToType must be able to read back.
             decoratorXml.SetAttribute("type", decorator.DecoratorType.ToString());
             // Values use three decimals, so rotation and scale round to 0.001.
-            decoratorXml.SetAttribute("pos", string.Format("{0:0.000}", decorator.transform.position.x) + "," + string.Format("{0:0.000}", decorator.transform.position.y) + "," + string.Format("{0:0.000}", decorator.transform.position.z));
-            decoratorXml.SetAttribute("rotation", string.Format("{0:0.000}", decorator.transform.eulerAngles.x) + "," + string.Format("{0:0.000}", decorator.transform.eulerAngles.y) + "," + string.Format("{0:0.000}", decorator.transform.eulerAngles.z));
-            decoratorXml.SetAttribute("local_scale", string.Format("{0:0.000}", decorator.transform.localScale.x) + "," + string.Format("{0:0.000}", decorator.transform.localScale.y) + "," + string.Format("{0:0.000}", decorator.transform.localScale.z));
+            decoratorXml.SetAttribute("pos", string.Format(CultureInfo.InvariantCulture, "{0:0.000}", decorator.transform.position.x) + "," + string.Format(CultureInfo.InvariantCulture, "{0:0.000}", decorator.transform.position.y) + "," + string.Format(CultureInfo.InvariantCulture, "{0:0.000}", decorator.transform.position.z));
+            decoratorXml.SetAttribute("rotation", string.Format(CultureInfo.InvariantCulture, "{0:0.000}", decorator.transform.eulerAngles.x) + "," + string.Format(CultureInfo.InvariantCulture, "{0:0.000}", decorator.transform.eulerAngles.y) + "," + string.Format(CultureInfo.InvariantCulture, "{0:0.000}", decorator.transform.eulerAngles.z));
+            decoratorXml.SetAttribute("local_scale", string.Format(CultureInfo.InvariantCulture, "{0:0.000}", decorator.transform.localScale.x) + "," + string.Format(CultureInfo.InvariantCulture, "{0:0.000}", decorator.transform.localScale.y) + "," + string.Format(CultureInfo.InvariantCulture, "{0:0.000}", decorator.transform.localScale.z));
         }
 
         return decorListElement;

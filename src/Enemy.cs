@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using Spine;
 using Spine.Unity;
@@ -282,14 +283,14 @@ public class Enemy : PoolableObject {
 		{
 			XmlElement enemyNode = (XmlElement)N.AppendChild( doc.CreateElement("enemy") );
 
-			enemyNode.SetAttribute("pos", string.Format("{0:0.000}",E.transform.position.x) +
+			enemyNode.SetAttribute("pos", string.Format(CultureInfo.InvariantCulture, "{0:0.000}",E.transform.position.x) +
 										  "," +
-										  string.Format("{0:0.000}",E.transform.position.y) +
+										  string.Format(CultureInfo.InvariantCulture, "{0:0.000}",E.transform.position.y) +
 										  "," +
-										  string.Format("{0:0.000}",E.transform.position.z) );
+										  string.Format(CultureInfo.InvariantCulture, "{0:0.000}",E.transform.position.z) );
 
 			enemyNode.SetAttribute("horz_move_lock", E.HorizontalMoveLock==false? "0" : "1");
-			enemyNode.SetAttribute("gravity_scale", E.GetComponent<Rigidbody2D>().gravityScale.ToString());
+			enemyNode.SetAttribute("gravity_scale", E.GetComponent<Rigidbody2D>().gravityScale.ToString(CultureInfo.InvariantCulture));
 
 			// Set flags
 			if( E.CanFly )
@@ -355,7 +356,7 @@ public class Enemy : PoolableObject {
 			// Not to use default graivty even if Rigidbody -> assume too much manual calculaiton
 			XmlAttribute gravN = eN.Attributes["gravity_scale"];
 			if( null != gravN )
-				newObject.GetComponent<Rigidbody2D>().gravityScale = float.Parse(gravN.Value);
+				newObject.GetComponent<Rigidbody2D>().gravityScale = float.Parse(gravN.Value, CultureInfo.InvariantCulture);
 
 			// Deploy runs after position and physics have been set, so CheckForFall measures from
 			// the final placed height.

@@ -46,12 +46,14 @@ public class Rock : MonoBehaviour {
     }
     IEnumerator BlockSoundAfter(float delay)
     {
-        //Started touching terrain already. Wait for delay and block the sound again
+        //Started touching terrain already. Wait for delay and block the sound again, unless the
+        //contact has ended and the timer gave the sound back
         if (!BlockSoundAfterCRRunning)
         {
             BlockSoundAfterCRRunning = true;
             yield return new WaitForSeconds(delay);
-            terrainSndPlayer.SetSoundState(false);
+            if (Timer > 0)
+                terrainSndPlayer.SetSoundState(false);
             BlockSoundAfterCRRunning = false;
         }
     }

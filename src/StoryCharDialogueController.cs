@@ -113,10 +113,13 @@ public class StoryCharDialogueController : MonoBehaviour
     private IEnumerator UpdateDialogue()
     {
         bool isStoryOver = StoryManager.Instance.ActiveStory.IsStoryOver;
+        // The pointer may hide and move DialogueId on before the subtitles end, so the line
+        // played is kept for the notice.
+        int dialogueId = DialogueId;
         // The list is picked from IsStoryOver at play time; DialogueId must be in range for it.
         List<string> stringList = isStoryOver ? EndDialogueList[DialogueId].StringsList : DialogueList[DialogueId].StringsList;
         List<float> durationList = isStoryOver ? EndDialogueList[DialogueId].DurationList : DialogueList[DialogueId].DurationList;
         yield return StartCoroutine(StoryManager.Instance.UpdateDialogue(stringList, durationList));
-        GetComponent<IntroCharacter>().NotifyDialogueUpdate(DialogueId);
+        GetComponent<IntroCharacter>().NotifyDialogueUpdate(dialogueId);
     }
 }

@@ -141,6 +141,8 @@ public class StoryScreen : MonoBehaviour {
 			}
 			SelectPage(pId);
 		}
+		// A press during a scroll leaves the running scroll to clear the flag.
+		else yield break;
 		IsPageScrollingOn=false;
 	}
 

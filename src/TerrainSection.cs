@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -215,15 +216,16 @@ public class TerrainSection : MonoBehaviour
 		if (!Application.isPlaying)
 			MeshUtility.Instance.Initialize();
 
+		// Initialize cleans the control points root, so the fallback comes first.
+		if (ControlPointsRoot == null)
+			ControlPointsRoot = transform.Find("Control points").gameObject;
+
 		if (!DontInitializeOnAwake)
 			Initialize();
 
 		LeftLimitT = transform.Find("L");
 		RightLimitT = transform.Find("R");
 		CameraScript = MainCameraScript.Instance;
-
-		if (ControlPointsRoot == null)
-			ControlPointsRoot = transform.Find("Control points").gameObject;
 	}
 
 	private void OnEnable()
@@ -337,7 +339,11 @@ public class TerrainSection : MonoBehaviour
 					}
 					else if (tag != "terrain_node")
 					{
-						Destroy(childList[i]);
+						// Destroy is not allowed in edit mode.
+						if (Application.isPlaying)
+							Destroy(childList[i]);
+						else
+							DestroyImmediate(childList[i]);
 					}
 
 				}//for
@@ -992,24 +998,24 @@ public class TerrainSection : MonoBehaviour
 		Transform l = transform.Find("L");
 		Transform r = transform.Find("R");
 		// Positions are saved with two decimals, so reloading rounds them to 0.01.
-		tRootEl.SetAttribute("l_pos", string.Format("{0:0.00}", l.position.x) + "," + string.Format("{0:0.00}", l.position.y));
-		tRootEl.SetAttribute("r_pos", string.Format("{0:0.00}", r.position.x) + "," + string.Format("{0:0.00}", r.position.y));
+		tRootEl.SetAttribute("l_pos", string.Format(CultureInfo.InvariantCulture, "{0:0.00}", l.position.x) + "," + string.Format(CultureInfo.InvariantCulture, "{0:0.00}", l.position.y));
+		tRootEl.SetAttribute("r_pos", string.Format(CultureInfo.InvariantCulture, "{0:0.00}", r.position.x) + "," + string.Format(CultureInfo.InvariantCulture, "{0:0.00}", r.position.y));
 
 		//Stone tile position
 		Transform sTL = transform.Find("Stone_L");
 		Transform sTR = transform.Find("Stone_R");
 
-		if (sTL != null) tRootEl.SetAttribute("stone_l_pos", string.Format("{0:0.00}", sTL.position.x) + "," + string.Format("{0:0.00}", sTL.position.y));
-		if (sTR != null) tRootEl.SetAttribute("stone_r_pos", string.Format("{0:0.00}", sTR.position.x) + "," + string.Format("{0:0.00}", sTR.position.y));
+		if (sTL != null) tRootEl.SetAttribute("stone_l_pos", string.Format(CultureInfo.InvariantCulture, "{0:0.00}", sTL.position.x) + "," + string.Format(CultureInfo.InvariantCulture, "{0:0.00}", sTL.position.y));
+		if (sTR != null) tRootEl.SetAttribute("stone_r_pos", string.Format(CultureInfo.InvariantCulture, "{0:0.00}", sTR.position.x) + "," + string.Format(CultureInfo.InvariantCulture, "{0:0.00}", sTR.position.y));
 
 		//Night limits
 		Transform nR = transform.Find("Night_R");
 		if (nR != null)
-			tRootEl.SetAttribute("night_r_pos", string.Format("{0:0.00}", nR.position.x) + "," + string.Format("{0:0.00}", nR.position.y));
+			tRootEl.SetAttribute("night_r_pos", string.Format(CultureInfo.InvariantCulture, "{0:0.00}", nR.position.x) + "," + string.Format(CultureInfo.InvariantCulture, "{0:0.00}", nR.position.y));
 
 		Transform gh = transform.Find("Ghost_activator");
 		if (gh != null)
-			tRootEl.SetAttribute("ghost_act_pos", string.Format("{0:0.00}", gh.position.x) + "," + string.Format("{0:0.00}", gh.position.y));
+			tRootEl.SetAttribute("ghost_act_pos", string.Format(CultureInfo.InvariantCulture, "{0:0.00}", gh.position.x) + "," + string.Format(CultureInfo.InvariantCulture, "{0:0.00}", gh.position.y));
 
 
 		//Inverted flag
@@ -1023,19 +1029,23 @@ public class TerrainSection : MonoBehaviour
 
 		//Respawn position
 		if (transform.Find("ReSpawn_Marker") != null)
-			tRootEl.SetAttribute("respawn_x", string.Format("{0:0.00}", transform.Find("ReSpawn_Marker").position.x));
+			tRootEl.SetAttribute("respawn_x", string.Format(CultureInfo.InvariantCulture, "{0:0.00}", transform.Find("ReSpawn_Marker").position.x));
 
 		//Hero stop position
 		Transform hStPT = Utils.GetChildObjectWithTag(transform, "hero_stop_point");
 
 		if (hStPT)
 		{
-			tRootEl.SetAttribute("hero_stop_point", string.Format("{0:0.00}", hStPT.position.x) + "," + string.Format("{0:0.00}", hStPT.position.y));
-			tRootEl.SetAttribute("hero_stop_dur", string.Format("{0:0.00}", hStPT.GetComponent<HeroStopPoint>().TimeLimit));
+			tRootEl.SetAttribute("hero_stop_point", string.Format(CultureInfo.InvariantCulture, "{0:0.00}", hStPT.position.x) + "," + string.Format(CultureInfo.InvariantCulture, "{0:0.00}", hStPT.position.y));
+			tRootEl.SetAttribute("hero_stop_dur", string.Format(CultureInfo.InvariantCulture, "{0:0.00}", hStPT.GetComponent<HeroStopPoint>().TimeLimit));
 
             TutorialLock tutLock = hStPT.GetComponent<TutorialLock>();
             if (tutLock) tRootEl.SetAttribute("tut_id", tutLock.LockId.ToString());
 		}
+
+		// The nodes are re-read from the control points first, so the count and the saved
+		// positions are the raw editor ones rather than the snapped ones.
+		ProcessTerrainNodes();
 
 		//Terrain nodes
 		XmlElement cPsRootEl = (XmlElement)tRootEl.AppendChild(doc.CreateElement("control_points"));
@@ -1043,16 +1053,12 @@ public class TerrainSection : MonoBehaviour
 		cPsRootEl.SetAttribute("is_floating", IsFloating ? "1" : "0");
 
 		if (LocalBaseT != null)
-			cPsRootEl.SetAttribute("local_base_y", LocalBaseT.position.y.ToString());
-
-		// The nodes are re-read from the control points first, so the saved positions are the raw
-		// editor positions rather than the snapped ones.
-		ProcessTerrainNodes();
+			cPsRootEl.SetAttribute("local_base_y", LocalBaseT.position.y.ToString(CultureInfo.InvariantCulture));
 
 		foreach (TerrainNodeInfo t in TNInfoList)
 		{
 			XmlElement cPEl = (XmlElement)cPsRootEl.AppendChild(doc.CreateElement("control_point"));
-			cPEl.SetAttribute("pos", string.Format("{0:0.00}", t.X) + "," + string.Format("{0:0.00}", t.Y));
+			cPEl.SetAttribute("pos", string.Format(CultureInfo.InvariantCulture, "{0:0.00}", t.X) + "," + string.Format(CultureInfo.InvariantCulture, "{0:0.00}", t.Y));
 		}
 
 		return tRootEl;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 /// <summary>
@@ -504,11 +505,11 @@ public class Tutorial : MonoBehaviour
 		XmlElement newElem = (XmlElement)xmlE.AppendChild( doc.CreateElement("tutorial_package"));
 		newElem.SetAttribute("id", package.TutorialID.ToString());
 		// Coordinates are written with three decimals, for example 12.5 becomes "12.500".
-		newElem.SetAttribute("pos", string.Format("{0:0.000}",t.position.x)+","+string.Format("{0:0.000}",t.position.y)+","+string.Format("{0:0.000}",t.position.z) );
+		newElem.SetAttribute("pos", string.Format(CultureInfo.InvariantCulture, "{0:0.000}",t.position.x)+","+string.Format(CultureInfo.InvariantCulture, "{0:0.000}",t.position.y)+","+string.Format(CultureInfo.InvariantCulture, "{0:0.000}",t.position.z) );
 		if(package.GesturePosT) {
-			newElem.SetAttribute("hand_pos", string.Format("{0:0.000}",package.GesturePosT.position.x)+","+string.Format("{0:0.000}",package.GesturePosT.position.y)+","+string.Format("{0:0.000}",package.GesturePosT.position.z) );
+			newElem.SetAttribute("hand_pos", string.Format(CultureInfo.InvariantCulture, "{0:0.000}",package.GesturePosT.position.x)+","+string.Format(CultureInfo.InvariantCulture, "{0:0.000}",package.GesturePosT.position.y)+","+string.Format(CultureInfo.InvariantCulture, "{0:0.000}",package.GesturePosT.position.z) );
 		}
-		newElem.SetAttribute("char_pos", string.Format("{0:0.000}",package.CharacterPosT.position.x)+","+string.Format("{0:0.000}",package.CharacterPosT.position.y)+","+string.Format("{0:0.000}",package.CharacterPosT.position.z) );
+		newElem.SetAttribute("char_pos", string.Format(CultureInfo.InvariantCulture, "{0:0.000}",package.CharacterPosT.position.x)+","+string.Format(CultureInfo.InvariantCulture, "{0:0.000}",package.CharacterPosT.position.y)+","+string.Format(CultureInfo.InvariantCulture, "{0:0.000}",package.CharacterPosT.position.z) );
 	}
 	
 	public static GameObject LoadTutorialPackageFromXml(XmlNode node, ID tutId, GameObject tutorialPackagesRoot)

@@ -448,6 +448,11 @@ public class GameFlowTests
 		GameScene.Run(0.15f);
 		GameScene.Trigger(det, terrain);
 		Assert.Equal(2, Posts("Terrain_Hit"));
+		GameScene.Collide(rock, terrain); // a bounce: the contact ends at once
+		rest(0.1f);
+		GameScene.Run(0.6f);
+		GameScene.Trigger(det, terrain);
+		Assert.Equal(3, Posts("Terrain_Hit"));
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using Spine.Unity;
@@ -194,10 +195,27 @@ public class LevelTests
     {
         GameScene scene = GameScene.NewGame();
         GameScene.Run(0.1f);
-        Gen.LoadLevel(1);
-        XmlDocument file = new XmlDocument();
-        file.LoadXml(Resources.Load<TextAsset>("Levels/1").text);
-        Assert.Equal(Shape(file.DocumentElement), Shape(Gen.ExportLevel().DocumentElement));
+        // On a device whose numbers take a decimal comma, the file is read and written the same.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        comma.NumberFormat.NumberGroupSeparator = ".";
+        CultureInfo.CurrentCulture = comma;
+        try
+        {
+            Gen.LoadLevel(1);
+            XmlDocument file = new XmlDocument();
+            file.LoadXml(Resources.Load<TextAsset>("Levels/1").text);
+            Gen.EnemiesRootT.GetChild(0).GetComponent<Rigidbody2D>().gravityScale = 0.5f;
+            XmlDocument saved = Gen.ExportLevel();
+            Assert.Equal(Shape(file.DocumentElement), Shape(saved.DocumentElement));
+            Enemy.LoadFromXml(saved.DocumentElement, Gen.EnemiesRootT);
+            Assert.Equal(0.5f, Gen.EnemiesRootT.GetChild(2).GetComponent<Rigidbody2D>().gravityScale);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -249,6 +267,13 @@ public class LevelTests
         Assert.Equal("100.0,0.0 80.0,4.0", At(Child(s.transform, "Night_R").transform) + " " + At(Child(s.transform, "Ghost_activator").transform));
         HeroStopPoint stop = s.GetComponentInChildren<HeroStopPoint>();
         Assert.Equal("90.0,3.0 3 FirstPuzzle 5", At(stop) + " " + stop.TimeLimit + " " + stop.TutorialID + " " + s.RespawnMarkerX);
+        // A section that wakes with no control points root set finds its own and builds at once.
+        s.gameObject.SetActive(false);
+        s.ControlPointsRoot = null;
+        s.DontInitializeOnAwake = false;
+        GameObject copy = UnityEngine.Object.Instantiate(s.gameObject);
+        copy.SetActive(true);
+        Assert.Equal(edge.points, copy.GetComponent<EdgeCollider2D>().points);
         Assert.Empty(EngineLoop.Exceptions);
     }
 

@@ -262,12 +262,15 @@ public class StoryTests
         ReachLevelEnd(scene);
         GameScene.Run(0.2f);
         Assert.Equal(13.7f, Cam.y, 3);
+        Dialogue line = story.Characters[(int)Villager1].GetComponent<StoryCharDialogueController>().EndDialogueList[0];
+        line.StringsList.Add("Villager: The forest is safe.");
+        line.DurationList.Add(1.5f);
         Pointer(story).enabled = true;
         GameScene.Run(0.1f);
         Assert.Equal("Villager: Well done, Shambhu.", Subtitle());
         Assert.Equal(new[] { "St0ry4_1" }, Sounds("St0ry"));
-        Blink(Pointer(story));
-        GameScene.Run(1f); // Story4 heard line 0: the camera comes down
+        Blink(Pointer(story)); // the pointer hides before the line's second subtitle
+        GameScene.Run(3f); // Story4 heard line 0: the camera comes down
         Assert.True(Cam.y < 12.5f);
         StoryManager.Instance.SkipStory(); // in the middle of the line
         GameScene.Run(0.1f);
