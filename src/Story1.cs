@@ -117,23 +117,21 @@ public class Story1 : Story
                 break;
             case 3:
                 TurnCharactersOn(new Character[] { Character.Shambhu, Character.Elephant });
-                // Indices 0 and 1 are taken to be the slots for Shambhu and Elephant.
-                Vector3 ge = Characters[0].transform.position;
-                Characters[0].transform.position = new Vector3(-335.0f, ge.y, ge.z);
-                ge = Characters[1].transform.position;
-                Characters[1].transform.position = new Vector3(-361.0f, ge.y, ge.z);
-                Characters[0].GetComponent<IntroCharacter>().Move(15.0f);
-                Characters[1].GetComponent<IntroCharacter>().Move(22.0f);
+                Vector3 ge = Characters[(int)Character.Shambhu].transform.position;
+                Characters[(int)Character.Shambhu].transform.position = new Vector3(-335.0f, ge.y, ge.z);
+                ge = Characters[(int)Character.Elephant].transform.position;
+                Characters[(int)Character.Elephant].transform.position = new Vector3(-361.0f, ge.y, ge.z);
+                Characters[(int)Character.Shambhu].GetComponent<IntroCharacter>().Move(15.0f);
+                Characters[(int)Character.Elephant].GetComponent<IntroCharacter>().Move(22.0f);
                 break;
             case 4:
                 TurnCharactersOn(new Character[] { Character.Shambhu, Character.Elephant, Character.Bag });
-                // Slot 4 (the bag) is dropped at Shambhu's x, and the elephant then walks up to it
-                // and stops.
-                float sX = Characters[0].transform.position.x;
-                Vector3 tpos = Characters[4].transform.position;
-                Characters[4].transform.position = new Vector3(sX, tpos.y, tpos.z);
-                Characters[0].GetComponent<IntroCharacter>().StopMove();
-                Characters[1].GetComponent<IntroCharacter>().StopMoveAtXPos(Characters[4].transform.position.x);
+                // The bag is dropped at Shambhu's x, and the elephant then walks up to it and stops.
+                float sX = Characters[(int)Character.Shambhu].transform.position.x;
+                Vector3 tpos = Characters[(int)Character.Bag].transform.position;
+                Characters[(int)Character.Bag].transform.position = new Vector3(sX, tpos.y, tpos.z);
+                Characters[(int)Character.Shambhu].GetComponent<IntroCharacter>().StopMove();
+                Characters[(int)Character.Elephant].GetComponent<IntroCharacter>().StopMoveAtXPos(Characters[(int)Character.Bag].transform.position.x);
                 break;
             case 5:
                 TurnCharactersOn(new Character[] { Character.Villager1, Character.Villager2, Character.Shambhu });

@@ -88,39 +88,39 @@ public class Story3 : Story
                 TurnCharactersOn(new Character[] { Character.Villager1, Character.Shambhu, Character.Shanti, Character.Car, Character.Rhino });
                 float distToTravel = -10.0f;
                 // A shared negative distance moves all four of these together.
-                Characters[0].GetComponent<IntroCharacter>().Move(distToTravel);
-                Characters[5].GetComponent<IntroCharacter>().Move(distToTravel);
-                Characters[7].GetComponent<IntroCharacter>().Move(distToTravel);
-                Characters[2].GetComponent<IntroCharacter>().Move(distToTravel);
-                Vector3 tpos = Characters[9].transform.position;
+                Characters[(int)Character.Shambhu].GetComponent<IntroCharacter>().Move(distToTravel);
+                Characters[(int)Character.Shanti].GetComponent<IntroCharacter>().Move(distToTravel);
+                Characters[(int)Character.Car].GetComponent<IntroCharacter>().Move(distToTravel);
+                Characters[(int)Character.Villager1].GetComponent<IntroCharacter>().Move(distToTravel);
+                Vector3 tpos = Characters[(int)Character.Rhino].transform.position;
                 // The rhino starts 240 units behind its reset position.
-                Characters[9].transform.position = new Vector3(tpos.x - 240.0f, tpos.y, tpos.z);
+                Characters[(int)Character.Rhino].transform.position = new Vector3(tpos.x - 240.0f, tpos.y, tpos.z);
 
                 float offset = -10.0f;
-                // Camera snaps to the car (slot 7) plus offset, then follows it, so the default
+                // Camera snaps to the car plus offset, then follows it, so the default
                 // camera setup is skipped.
-                MainCameraScript.Instance.SetPosition(Characters[7].transform.position.x + offset);
-                MainCameraScript.Instance.SetTarget(Characters[7].transform, 0.05f, offset);
+                MainCameraScript.Instance.SetPosition(Characters[(int)Character.Car].transform.position.x + offset);
+                MainCameraScript.Instance.SetTarget(Characters[(int)Character.Car].transform, 0.05f, offset);
                 usePredefinedCameraPos = true;
                 break;
             case 2:
                 TurnCharactersOn(new Character[] { Character.Shambhu, Character.Rhino });
-                Vector3 pos = Characters[0].transform.position;
-                Characters[0].transform.position = new Vector3(-335.0f, pos.y, pos.z);
-                pos = Characters[9].transform.position;
-                Characters[9].transform.position = new Vector3(-361.0f, pos.y, pos.z);
-                Characters[0].GetComponent<IntroCharacter>().Move(15.0f);
-                Characters[9].GetComponent<IntroCharacter>().Move(20.0f);
+                Vector3 pos = Characters[(int)Character.Shambhu].transform.position;
+                Characters[(int)Character.Shambhu].transform.position = new Vector3(-335.0f, pos.y, pos.z);
+                pos = Characters[(int)Character.Rhino].transform.position;
+                Characters[(int)Character.Rhino].transform.position = new Vector3(-361.0f, pos.y, pos.z);
+                Characters[(int)Character.Shambhu].GetComponent<IntroCharacter>().Move(15.0f);
+                Characters[(int)Character.Rhino].GetComponent<IntroCharacter>().Move(20.0f);
                 break;
             case 3:
                 TurnCharactersOn(new Character[] { Character.Shambhu, Character.Rhino, Character.Shambhu2, Character.Mud });
-                Vector3 tp = Characters[0].transform.position;
-                Characters[0].GetComponent<IntroCharacter>().StopMove();
-                Characters[9].GetComponent<IntroCharacter>().StopMoveAtXPos(tp.x);
+                Vector3 tp = Characters[(int)Character.Shambhu].transform.position;
+                Characters[(int)Character.Shambhu].GetComponent<IntroCharacter>().StopMove();
+                Characters[(int)Character.Rhino].GetComponent<IntroCharacter>().StopMoveAtXPos(tp.x);
                 // Mud keeps its own y but takes Shambhu's x and z; Shambhu2 takes Shambhu's exact
                 // position.
-                Characters[11].transform.position = new Vector3(tp.x, Characters[11].transform.position.y, tp.z);
-                Characters[10].transform.position = tp;
+                Characters[(int)Character.Mud].transform.position = new Vector3(tp.x, Characters[(int)Character.Mud].transform.position.y, tp.z);
+                Characters[(int)Character.Shambhu2].transform.position = tp;
                 break;
             default:
                 break;
@@ -195,8 +195,8 @@ public class Story3 : Story
             // Checked every frame, but the flag makes the run start only once.
             if (!rhinoRunStarted && t > rhinoRunTime)
             {
-                Characters[9].GetComponent<IntroCharacter>().PlayAnimation(2, true);
-                Characters[9].GetComponent<IntroCharacter>().Move(32.0f);
+                Characters[(int)Character.Rhino].GetComponent<IntroCharacter>().PlayAnimation(2, true);
+                Characters[(int)Character.Rhino].GetComponent<IntroCharacter>().Move(32.0f);
                 rhinoRunStarted = true;
             }
             yield return null;

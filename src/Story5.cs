@@ -65,15 +65,15 @@ public class Story5 : Story
             case 1:
                 TurnCharactersOn(new Character[] { Character.Shambhu, Character.Car, Character.CarDoor, Character.Tiger });
                 float distToTravel = 30.0f;
-                Characters[0].GetComponent<IntroCharacter>().Move(distToTravel);
-                Characters[8].GetComponent<IntroCharacter>().Move(distToTravel);
-                Characters[7].GetComponent<IntroCharacter>().Move(distToTravel);
+                Characters[(int)Character.Shambhu].GetComponent<IntroCharacter>().Move(distToTravel);
+                Characters[(int)Character.CarDoor].GetComponent<IntroCharacter>().Move(distToTravel);
+                Characters[(int)Character.Car].GetComponent<IntroCharacter>().Move(distToTravel);
                 // All four move the same distance so they stay together.
-                Characters[15].GetComponent<IntroCharacter>().Move(distToTravel);
+                Characters[(int)Character.Tiger].GetComponent<IntroCharacter>().Move(distToTravel);
 
                 float offset = 10.0f;
-                MainCameraScript.Instance.SetPosition(Characters[7].transform.position.x + offset);
-                MainCameraScript.Instance.SetTarget(Characters[7].transform, 0.1f, offset);
+                MainCameraScript.Instance.SetPosition(Characters[(int)Character.Car].transform.position.x + offset);
+                MainCameraScript.Instance.SetTarget(Characters[(int)Character.Car].transform, 0.1f, offset);
                 usePredefinedCameraPos = true;
                 // Scene 1 ends when the car has covered 200 units, not on an animation.
                 StartCoroutine(StopCarAfter(200.0f));
@@ -110,7 +110,7 @@ public class Story5 : Story
 
     private IEnumerator StopCarAfter(float dx)
     {
-        Transform carT = Characters[7].transform;
+        Transform carT = Characters[(int)Character.Car].transform;
         float carStartX = carT.position.x;
         while (true)
         {
