@@ -201,8 +201,8 @@ public class TerrainSection : MonoBehaviour
 	public float LeftLimitX { get { return LeftLimitT.position.x; } }
 	public float RightLimitX { get { return RightLimitT.position.x; } }
 
-	public Vector3 FirstControlPointPos { get { return (Vector3)TNInfoList[0].Vector; } }
-	public Vector3 LastControlPointPos { get { return (Vector3)TNInfoList[TNInfoList.Count - 1].Vector; } }
+	public Vector3 FirstControlPointPos { get { return TNInfoList[0].Vector; } }
+	public Vector3 LastControlPointPos { get { return TNInfoList[TNInfoList.Count - 1].Vector; } }
 
 	public float BottomCornerXOffset = 0f;
 	public float BottomYOffset = 0f;
@@ -732,7 +732,7 @@ public class TerrainSection : MonoBehaviour
 
 		GrassMeshDataList.Clear();
 
-		bool islStoneSec = true;
+		bool isPrevStoneSec = true;
 
 		for (int i = 0; i < PerpVecDataList.Count; i++)
 		{
@@ -744,16 +744,15 @@ public class TerrainSection : MonoBehaviour
 			{
 				//Find angle between this UpVec and previous UpVec
 				//If the angle is 5 degrees or more, create mesh
-				float angle = Vector2.Dot(PerpVecDataList[i - 1].Up, PerpVecDataList[i].Up);
 				// Neighbouring points whose normals differ by less than 5 degrees are merged into
 				// one longer quad. A new quad is forced at the last point, at each stone-region
 				// boundary, and after the UV reaches 1.
 				float cosAngle = Mathf.Cos(5.0f * Mathf.Deg2Rad);
 
-				bool iSstoneSec = GrassPosList[i].x > StoneTile_L_LimitPos.x && GrassPosList[i].x < StoneTile_R_LimitPos.x;
-				bool springPad = ContainStoneTiles && (iSstoneSec != islStoneSec);
+				bool isStoneSec = GrassPosList[i].x > StoneTile_L_LimitPos.x && GrassPosList[i].x < StoneTile_R_LimitPos.x;
+				bool isStoneBoundary = ContainStoneTiles && (isStoneSec != isPrevStoneSec);
 
-				if ((!isPrevUVNull && i < PerpVecDataList.Count - 1 && Vector2.Dot(PerpVecDataList[i - 1].Up, PerpVecDataList[i].Up) > cosAngle) && !springPad)
+				if ((!isPrevUVNull && i < PerpVecDataList.Count - 1 && Vector2.Dot(PerpVecDataList[i - 1].Up, PerpVecDataList[i].Up) > cosAngle) && !isStoneBoundary)
 				{
 
 				}
@@ -811,7 +810,7 @@ public class TerrainSection : MonoBehaviour
 
 			isPrevUVNull = (curUV > .95f);
 
-			islStoneSec = GrassPosList[i].x > StoneTile_L_LimitPos.x && GrassPosList[i].x < StoneTile_R_LimitPos.x;
+			isPrevStoneSec = GrassPosList[i].x > StoneTile_L_LimitPos.x && GrassPosList[i].x < StoneTile_R_LimitPos.x;
 		}//for
 
 		AssignEdgeCollider();

@@ -175,8 +175,8 @@ public class Tutorial : MonoBehaviour
 
 		// A single tutorial unlocks pairs added with step -1, and a group unlocks pairs added for
 		// the current step.
-		int gSetp = (CurrentTutorialType == TutorialType.Single) ? -1 : GroupTutorialStep;
-		StartCoroutine( UnlockObjectLinkedWithTutorial(ActiveTutorialID, gSetp) );
+		int groupStep = (CurrentTutorialType == TutorialType.Single) ? -1 : GroupTutorialStep;
+		StartCoroutine( UnlockObjectLinkedWithTutorial(ActiveTutorialID, groupStep) );
 
 		switch (tutId) {
 		case ID.Generic_PickUp_Collection:
