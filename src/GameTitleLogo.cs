@@ -46,7 +46,7 @@ public class GameTitleLogo : MonoBehaviour {
 			{
 				// Children that are attachable keep their Z. Every other child is moved to the
 				// pivot depth.
-				bool hasRightPath = true;
+				bool moveToPivotZ = true;
 				
 				// Here we have to find the seed (the thing that will penetrate the whole hierarchy)
 				if( childT.tag == "ChainPivot" )
@@ -61,11 +61,11 @@ public class GameTitleLogo : MonoBehaviour {
 					HG.SetAttachTarget(childT.gameObject);
 					
 					// Deactivate the chain pivot movement check
-					hasRightPath = false;
+					moveToPivotZ = false;
 				}
 				
 				// Adjust the Z coordinate of 'this child' -> should be min Z
-				if( hasRightPath == true )
+				if( moveToPivotZ == true )
 				{
 					childT.position = new Vector3(childT.position.x, childT.position.y, HelperData.PivotZ);
 				}
@@ -105,9 +105,9 @@ public class GameTitleLogo : MonoBehaviour {
 		// Needs at least one ChainPivot child, otherwise indexing chainPivotList[0] throws.
 		foreach( Transform chainPivotT in chainPivotList[0].transform )
 		{
-			Rigidbody2D RB = chainPivotT.GetComponent<Rigidbody2D>();
-			RB.drag = 0f;
-			RB.angularDrag = 0f;
+			Rigidbody2D linkRB = chainPivotT.GetComponent<Rigidbody2D>();
+			linkRB.drag = 0f;
+			linkRB.angularDrag = 0f;
 		}
 
 	}

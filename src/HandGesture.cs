@@ -89,7 +89,6 @@ public class HandGesture : MonoBehaviour
 			DottedLineT.gameObject.SetActive(false);
 		}
 		int idx = 0;
-		float avgTimeStep = GameManager.Instance.AvgTimeStep;
 		while(true) {
 			SRList[idx].enabled = true;	
 

@@ -70,7 +70,7 @@ public class StoryMenuItem : MonoBehaviour
 
     public void Select()
     {
-		StoryScreenScript.StartStory(gameObject.gameObject, StoryID, IsLocked);
+		StoryScreenScript.StartStory(gameObject, StoryID, IsLocked);
     }
 
     public void TryUnlock()
