@@ -71,7 +71,7 @@ public class GameFlowTests
 		return InGameUIManager.Instance.GetPopUpScreen(PopUpScreenID.Settings).GetComponent<SettingsScreen>();
 	}
 
-	[Fact] // Job 1: an enemy killed from above
+	[Fact] // An enemy killed from above
 	public void Enemy_KilledFromAbove()
 	{
 		GameScene scene = GameScene.NewGame();
@@ -91,7 +91,7 @@ public class GameFlowTests
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
-	[Fact] // Job 1: kill rules, counted once
+	[Fact] // Kill rules, counted once
 	public void Enemy_KillRules()
 	{
 		GameScene scene = GameScene.NewGame();
@@ -117,7 +117,7 @@ public class GameFlowTests
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
-	[Fact] // Job 1: falling enemies
+	[Fact] // Falling enemies
 	public void Enemy_Drops()
 	{
 		GameScene scene = GameScene.NewGame();
@@ -140,7 +140,7 @@ public class GameFlowTests
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
-	[Fact] // Jobs 2, 4: chain links; secondary hands
+	[Fact] // Chain links; secondary hands
 	public void Destructor_TearsChainLink()
 	{
 		GameScene scene = GameScene.NewGame();
@@ -167,7 +167,7 @@ public class GameFlowTests
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
-	[Fact] // Job 2: breakables
+	[Fact] // Breakables
 	public void Destructor_BreaksWood()
 	{
 		GameScene scene = GameScene.NewGame();
@@ -194,7 +194,7 @@ public class GameFlowTests
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
-	[Fact] // Job 2, Hero: coins and the rest
+	[Fact] // Hero: coins and the rest
 	public void Destructor_CoinsAndOthers()
 	{
 		GameScene scene = GameScene.NewGame();
@@ -222,7 +222,7 @@ public class GameFlowTests
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
-	[Fact] // Job 3: mission notices (static top reset)
+	[Fact] // Mission notices (static top reset)
 	public void Missions_NoticesStackAndFade()
 	{
 		GameScene scene = GameScene.NewGame();
@@ -250,7 +250,7 @@ public class GameFlowTests
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
-	[Fact] // Job 4: a package plays its lesson, or not
+	[Fact] // A package plays its lesson, or not
 	public void Tutorial_PackagePlaysLesson()
 	{
 		GameScene scene = GameScene.NewGame();
@@ -283,7 +283,7 @@ public class GameFlowTests
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
-	[Fact] // Slip: HandGesture.PlayTapGesture
+	[Fact] // HandGesture.PlayTapGesture shows each frame in turn
 	public void TapGesture_ShowsEveryFrame()
 	{
 		GameScene scene = GameScene.NewGame();
@@ -298,7 +298,7 @@ public class GameFlowTests
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
-	[Fact] // Job 4: CutChain lesson
+	[Fact] // CutChain lesson
 	public void Tutorial_CutChain()
 	{
 		GameScene scene = GameScene.NewGame();
@@ -317,7 +317,7 @@ public class GameFlowTests
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
-	[Fact] // Job 4: pick-up lessons
+	[Fact] // Pick-up lessons
 	public void Tutorial_PickUpLessons()
 	{
 		GameScene scene = GameScene.NewGame();
@@ -339,7 +339,7 @@ public class GameFlowTests
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
-	[Fact] // Job 4: group tutorial at a HeroStopPoint
+	[Fact] // Group tutorial at a HeroStopPoint
 	public void Tutorial_Group()
 	{
 		GameScene scene = GameScene.NewGame();
@@ -363,7 +363,7 @@ public class GameFlowTests
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
-	[Fact] // Slip: Tutorial.GetIDFromString PuzzleIntro
+	[Fact] // Tutorial.GetIDFromString reads PuzzleIntro
 	public void PuzzleIntroGroup_Loads()
 	{
 		GameScene scene = GameScene.NewGame();
@@ -378,7 +378,7 @@ public class GameFlowTests
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
-	[Fact] // Jobs 5, 1: the soldier's golden shield
+	[Fact] // The soldier's golden shield
 	public void Soldier_GivesShieldOnce()
 	{
 		GameScene scene = GameScene.NewGame();
@@ -399,7 +399,7 @@ public class GameFlowTests
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
-	[Fact] // Job 5: TouchStopper
+	[Fact] // TouchStopper
 	public void TouchStopper_EndsStory()
 	{
 		GameScene scene = GameScene.NewGame();
@@ -422,7 +422,7 @@ public class GameFlowTests
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
-	[Fact] // Job 5: TerrainTouchDetector and Rock
+	[Fact] // TerrainTouchDetector and Rock
 	public void Rock_TerrainTouch()
 	{
 		GameScene scene = GameScene.NewGame();
@@ -456,7 +456,7 @@ public class GameFlowTests
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
-	[Fact] // Job 6: GameTitleLogo
+	[Fact] // GameTitleLogo
 	public void TitleLogo_Swings()
 	{
 		GameScene scene = GameScene.NewGame();
@@ -489,7 +489,7 @@ public class GameFlowTests
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
-	[Fact] // Job 7: TextureScroller
+	[Fact] // TextureScroller
 	public void TextureScroller_Scrolls()
 	{
 		GameScene scene = GameScene.NewGame();
@@ -510,7 +510,7 @@ public class GameFlowTests
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
-	[Fact] // Job 7: Settings sound and music
+	[Fact] // Settings sound and music
 	public void Settings_SoundAndMusic()
 	{
 		GameScene scene = GameScene.NewGame();

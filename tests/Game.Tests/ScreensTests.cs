@@ -57,7 +57,7 @@ public class ScreensTests
         PlayerPrefs.SetString("energy_regain_start", DateTime.UtcNow.AddSeconds(-secondsAgo).Ticks.ToString());
     }
 
-    [Fact] // Job 1: pause stops time, shows missions, banked + collected coins, Retry with energy; resume.
+    [Fact] // Pause stops time, shows missions, banked + collected coins, Retry with energy; resume.
     public void PauseShowsMissionsCoinsAndRetry()
     {
         GameScene scene = GameScene.NewGame();
@@ -98,7 +98,7 @@ public class ScreensTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    [Fact] // Job 2: switches show their state, are kept across launches, stop and restart music.
+    [Fact] // Switches show their state, are kept across launches, stop and restart music.
     public void SettingsSwitchesShowStateAreKeptAndDriveMusic()
     {
         GameScene scene = GameScene.NewGame();
@@ -149,7 +149,7 @@ public class ScreensTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    [Fact] // Job 3: revive by coins: both buttons placed, coins spent, level reloaded, run goes on.
+    [Fact] // Revive by coins: both buttons placed, coins spent, level reloaded, run goes on.
     public void ReviveByCoinsSpendsCoinsAndReloadsLevel()
     {
         GameScene scene = GameScene.NewGame();
@@ -221,7 +221,7 @@ public class ScreensTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    [Fact] // Job 4: the reward shown, credited on accept; the story menu comes back.
+    [Fact] // The reward shown, credited on accept; the story menu comes back.
     public void LevelUpRewardShownCreditedAndGameMovesOn()
     {
         GameScene scene = GameScene.NewGame();
@@ -238,7 +238,7 @@ public class ScreensTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    [Fact] // Job 5: stars by type, the completion text, stars reset when shown again.
+    [Fact] // Stars by type, the completion text, stars reset when shown again.
     public void MissionResultShowsStarsAndCompletionText()
     {
         GameScene scene = GameScene.NewGame();
@@ -260,7 +260,7 @@ public class ScreensTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    [Fact] // Job 6: without energy the story opens the regain screen; bar, time left, closes at the end.
+    [Fact] // Without energy the story opens the regain screen; bar, time left, closes at the end.
     public void EnergyRegainScreenCountsDownAndClosesItself()
     {
         GameScene scene = GameScene.NewGame();
@@ -281,7 +281,7 @@ public class ScreensTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    [Fact] // Job 6: the GPS screen is shown and closed.
+    [Fact] // The GPS screen is shown and closed.
     public void GpsScreenShowsAndCloses()
     {
         GameScene scene = GameScene.NewGame();
@@ -293,7 +293,7 @@ public class ScreensTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    [Fact] // Job 7: the field shows the stored name; logged in, the name goes to the server.
+    [Fact] // The field shows the stored name; logged in, the name goes to the server.
     public void NameEntrySendsNameWhenLoggedIn()
     {
         GameScene scene = GameScene.NewGame();
@@ -326,7 +326,7 @@ public class ScreensTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    [Fact] // Job 8: top list with the player in the last row, then the list around the player.
+    [Fact] // Top list with the player in the last row, then the list around the player.
     public void LeaderboardTopAndAroundPlayer()
     {
         GameScene scene = GameScene.NewGame();
@@ -386,7 +386,7 @@ public class ScreensTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    [Fact] // Job 9: time stops while shown, cancel runs it again, the video unlocks the pick-ups.
+    [Fact] // Time stops while shown, cancel runs it again, the video unlocks the pick-ups.
     public void UnlockUtilitiesStopsTimeAndVideoUnlocksPickUps()
     {
         GameScene scene = GameScene.NewGame();
@@ -414,7 +414,7 @@ public class ScreensTests
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    [Fact] // Job 10: coins count by amount toward >= 10000 and unlock once through Social; UI opens.
+    [Fact] // Coins count by amount toward >= 10000 and unlock once through Social; UI opens.
     public void CoinsUnlockCollectorAchievementWhenSignedIn()
     {
         GameScene scene = GameScene.NewGame();
