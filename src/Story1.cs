@@ -117,10 +117,10 @@ public class Story1 : Story
                 break;
             case 3:
                 TurnCharactersOn(new Character[] { Character.Shambhu, Character.Elephant });
-                Vector3 ge = Characters[(int)Character.Shambhu].transform.position;
-                Characters[(int)Character.Shambhu].transform.position = new Vector3(-335.0f, ge.y, ge.z);
-                ge = Characters[(int)Character.Elephant].transform.position;
-                Characters[(int)Character.Elephant].transform.position = new Vector3(-361.0f, ge.y, ge.z);
+                Vector3 pos = Characters[(int)Character.Shambhu].transform.position;
+                Characters[(int)Character.Shambhu].transform.position = new Vector3(-335.0f, pos.y, pos.z);
+                pos = Characters[(int)Character.Elephant].transform.position;
+                Characters[(int)Character.Elephant].transform.position = new Vector3(-361.0f, pos.y, pos.z);
                 Characters[(int)Character.Shambhu].GetComponent<IntroCharacter>().Move(15.0f);
                 Characters[(int)Character.Elephant].GetComponent<IntroCharacter>().Move(22.0f);
                 break;
